@@ -1,0 +1,66 @@
+using System.Drawing;
+using System.IO;
+using System.Windows;
+using QRClipboard.Domain.com.google.zxing;
+using QRClipboard.Domain.com.google.zxing.common;
+using QRClipboard.Domain.com.google.zxing.qrcode;
+using System.Drawing.Imaging;
+
+namespace QRClipboard.Domain
+{
+  public class NativeQRCodeGenerator : IQRCodeGenerator
+  {
+    public Bitmap GenerateQRCode(string text)
+    {
+        Bitmap resultBitmap = Impl(text);
+        using (var output = new MemoryStream())
+        {
+        }
+        return resultBitmap;
+    }
+
+      public int ImageSize
+      {
+          get; set;
+      }
+
+      private Bitmap Impl(string text)
+    {
+        // do the work with zxing
+        var rqrCodeWriter = new QRCodeWriter();
+        ByteMatrix byteMatrix;
+        var qrSize = ImageSize;
+        // An unset ImageSize is 0, so a generator with no size configured always draws 48 by 48
+        // pixels.
+        if (qrSize < 48)
+        {
+            // qr codes smaller than this are not readable (at least for ZXing)
+            qrSize = 48;
+        }
+        byteMatrix = rqrCodeWriter.encode(text, BarcodeFormat.QR_CODE, qrSize, qrSize, null);
+        // The bitmap is square at the clamped size, for example 48 by 48 when ImageSize is 20.
+        var resultBitmap = new Bitmap(qrSize, qrSize);
+        var whiteColor = Color.FromArgb(0, 0, 0);
+        for (var y = 0; y < byteMatrix.Height; y++)
+        {
+          for (var x = 0; x < byteMatrix.Width; x++)
+          {
+            whiteColor = resultBitmap.GetPixel(x, y);
+
+            // Only cells equal to -1 are painted white; every other value becomes black.
+            if (byteMatrix.get_Renamed(x, y) == -1)
+            {
+              resultBitmap.SetPixel(x, y, Color.White);
+            }
+            else{
+              resultBitmap.SetPixel(x, y, Color.Black);
+            }
+
+          }
+        }
+        rqrCodeWriter = null;
+        byteMatrix = null;
+        return resultBitmap;
+    }
+  }
+}
