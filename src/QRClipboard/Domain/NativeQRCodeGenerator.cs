@@ -1,9 +1,9 @@
 using System.Drawing;
 using System.IO;
 using System.Windows;
-using QRClipboard.Domain.com.google.zxing;
-using QRClipboard.Domain.com.google.zxing.common;
-using QRClipboard.Domain.com.google.zxing.qrcode;
+using com.google.zxing;
+using com.google.zxing.common;
+using com.google.zxing.qrcode;
 using System.Drawing.Imaging;
 
 namespace QRClipboard.Domain

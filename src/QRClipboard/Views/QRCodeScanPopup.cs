@@ -268,9 +268,9 @@ namespace QRClipboard.Views
 			string storedWindowBounds = Configuration.CodeScanWindowState;
 			bool hasStoredPosition = UI.DeserializeWindowBounds(this, storedWindowBounds);
 
-			if (hasStoredPosition)
+			if (!hasStoredPosition)
 			{
-				// show the window in the bottom right corner
+				// no stored position: show the window in the bottom right corner
 				Screen desktop = Screen.PrimaryScreen;
 
 				// Keeps a 16 px gap from the working area's right and bottom edges. Example: a
@@ -1933,6 +1933,7 @@ namespace QRClipboard.Views
 			this.CameraDeviceButton.TabStop = true;
 			this.CameraDeviceButton.Text = "click to select a camera";
 			this.CameraDeviceButton.VisitedLinkColor = System.Drawing.SystemColors.Desktop;
+			this.CameraDeviceButton.LinkClicked += new System.Windows.Forms.LinkLabelLinkClickedEventHandler(this.CameraDeviceButton_LinkClicked);
 			// 
 			// CameraTextLabel
 			// 
