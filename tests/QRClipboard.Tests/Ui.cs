@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Concurrent;
 using System.Diagnostics;
 using System.Drawing;
 using System.Reflection;
@@ -13,18 +14,37 @@ namespace QRClipboard.Tests
     /// <summary>Test helpers: a UI thread for each test, message pumping, private fields and QR decoding.</summary>
     static class Ui
     {
-        /// <summary>Runs the test body on a thread of its own in a single-threaded apartment.</summary>
+        private static readonly BlockingCollection<Action> Work = new BlockingCollection<Action>();
+
+        /// <summary>
+        /// One UI thread for every test, as the program has one: Mono's Windows Forms posts
+        /// BackgroundWorker completions to the first thread that made a control.
+        /// </summary>
+        static Ui()
+        {
+            var thread = new Thread(() =>
+            {
+                foreach (Action action in Work.GetConsumingEnumerable()) action();
+            });
+            thread.IsBackground = true;
+            thread.SetApartmentState(ApartmentState.STA);
+            thread.Start();
+        }
+
+        /// <summary>Runs the test body on the UI thread and waits for it.</summary>
         public static void Run(Action body)
         {
             Exception failure = null;
-            var thread = new Thread(() =>
+            using (var done = new ManualResetEventSlim())
             {
-                try { body(); }
-                catch (Exception e) { failure = e; }
-            });
-            thread.SetApartmentState(ApartmentState.STA);
-            thread.Start();
-            thread.Join();
+                Work.Add(() =>
+                {
+                    try { body(); }
+                    catch (Exception e) { failure = e; }
+                    finally { done.Set(); }
+                });
+                done.Wait();
+            }
             if (failure != null) throw new Exception(failure.Message, failure);
         }
 
@@ -49,6 +69,13 @@ namespace QRClipboard.Tests
                 if (field != null) return (T)field.GetValue(owner);
             }
             throw new MissingFieldException(owner.GetType().Name, name);
+        }
+
+        /// <summary>Calls a control's protected On... method, raising the event as Windows Forms would.</summary>
+        public static void Raise(Control control, string onEvent, EventArgs args)
+        {
+            control.GetType().GetMethod(onEvent, BindingFlags.Instance | BindingFlags.NonPublic | BindingFlags.Public, null, new[] { args.GetType() }, null)
+                .Invoke(control, new object[] { args });
         }
 
         /// <summary>The text of the QR code in the image, through ZXing.Net directly; null when there is none.</summary>

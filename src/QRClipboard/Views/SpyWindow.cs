@@ -7,17 +7,19 @@ using System.Windows.Forms;
 namespace QRClipboard.Views
 {
     /// <summary>
-    /// The scanner debugger's window: the event log, the latest value of each stat, and the
-    /// submitted images with their captions. Entries may come from any thread.
+    /// The scanner debugger's window: the event log (its last MaxEvents entries), the latest value of each
+    /// stat, and the submitted images with their captions. Entries may come from any thread.
     /// </summary>
     public class SpyWindow : Form
     {
         private const int MaxImages = 32;
+        private const int MaxEvents = 500;
 
         private readonly object sync = new object();
         private readonly List<string> events = new List<string>();
         private readonly Dictionary<string, string> stats = new Dictionary<string, string>();
         private readonly List<KeyValuePair<string, Image>> images = new List<KeyValuePair<string, Image>>();
+        private bool refreshPending;
 
         private TextBox EventsTextBox;
         private ListBox StatsListBox;
@@ -59,7 +61,11 @@ namespace QRClipboard.Views
 
         public void AddEvent(string text)
         {
-            lock (sync) events.Add(DateTime.Now.ToLongTimeString() + "  " + text);
+            lock (sync)
+            {
+                events.Add(DateTime.Now.ToLongTimeString() + "  " + text);
+                if (events.Count > MaxEvents) events.RemoveAt(0);
+            }
             RefreshView();
         }
 
@@ -94,20 +100,27 @@ namespace QRClipboard.Views
             RefreshView();
         }
 
+        /// <summary>
+        /// Asks the window's thread to redraw; requests made while one is pending are merged into it.
+        /// </summary>
         private void RefreshView()
         {
-            if (this.IsDisposed || !this.IsHandleCreated)
-            {
-                return;
-            }
-            if (this.InvokeRequired)
-            {
-                this.BeginInvoke(new MethodInvoker(RefreshView));
-                return;
-            }
-
             lock (sync)
             {
+                if (refreshPending || this.IsDisposed || !this.IsHandleCreated)
+                {
+                    return;
+                }
+                refreshPending = true;
+            }
+            this.BeginInvoke(new MethodInvoker(Redraw));
+        }
+
+        private void Redraw()
+        {
+            lock (sync)
+            {
+                refreshPending = false;
                 this.EventsTextBox.Lines = events.ToArray();
                 this.EventsTextBox.SelectionStart = this.EventsTextBox.TextLength;
                 this.EventsTextBox.ScrollToCaret();
