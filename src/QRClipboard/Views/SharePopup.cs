@@ -9,7 +9,7 @@ namespace QRClipboard.Views
     /// </summary>
     public class SharePopup : Form
     {
-        public const string ShareText = "QRCopy shows your clipboard as a QR code and reads QR codes into it. Get it at www.tray-support.example";
+        public const string ShareText = "QRCopy shows your clipboard as a QR code and reads QR codes into it. Get it at " + AboutWindow.SupportAddress;
 
         private PictureBox ShareCodePictureBox;
         private Label ShareLabel;
