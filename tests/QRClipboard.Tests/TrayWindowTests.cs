@@ -76,7 +76,7 @@ namespace QRClipboard.Tests
                 Configuration.LastCaptureDeviceName = "desk camera";
                 using (var about = new AboutWindow())
                 {
-                    var pages = Ui.Field<TabControl>(about, "Pages");
+                    var pages = Ui.Field<Panel[]>(about, "Pages");
                     string[] seen = new string[3];
                     bool? autoCopyShown = null;
                     for (int page = 0; page < 3; page++)
@@ -84,10 +84,11 @@ namespace QRClipboard.Tests
                         about.PrepareForDisplay(page);
                         using (WhenOpen<AboutWindow>(form =>
                         {
-                            seen[pages.SelectedIndex] = string.Join("\n", pages.SelectedTab.Controls.Cast<Control>().Select(c => c.Text));
-                            if (pages.SelectedIndex == 2)
+                            Panel shown = pages.Single(p => p.Visible);
+                            seen[Array.IndexOf(pages, shown)] = string.Join("\n", shown.Controls.Cast<Control>().Select(c => c.Text));
+                            if (shown == pages[2])
                             {
-                                var autoCopy = pages.SelectedTab.Controls.OfType<CheckBox>().First(c => c.Text.StartsWith("copy the scanned text"));
+                                var autoCopy = shown.Controls.OfType<CheckBox>().First(c => c.Text.StartsWith("copy the scanned text"));
                                 autoCopyShown = autoCopy.Checked;
                                 autoCopy.Checked = true;
                             }

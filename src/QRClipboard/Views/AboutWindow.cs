@@ -14,7 +14,8 @@ namespace QRClipboard.Views
     {
         public const string SupportAddress = "www.tray-support.example";
 
-        private TabControl Pages;
+        private Panel[] Pages;
+        private string[] PageTitles;
         private Label AboutLabel;
         private Label HelpLabel;
         private CheckBox AutoCopyCheckbox;
@@ -40,13 +41,16 @@ namespace QRClipboard.Views
             string camera = Configuration.LastCaptureDeviceName;
             this.CameraNameLabel.Text = "scanner device: " + (String.IsNullOrEmpty(camera) ? "none chosen yet" : camera);
 
-            this.Pages.SelectedIndex = Math.Max(0, Math.Min(page, this.Pages.TabCount - 1));
-            this.Text = this.Pages.SelectedTab.Text;
+            page = Math.Max(0, Math.Min(page, this.Pages.Length - 1));
+            for (int i = 0; i < this.Pages.Length; i++)
+            {
+                this.Pages[i].Visible = i == page;
+            }
+            this.Text = this.PageTitles[page];
         }
 
         private void InitializeComponent()
         {
-            this.Pages = new TabControl();
             this.AboutLabel = new Label();
             this.HelpLabel = new Label();
             this.AutoCopyCheckbox = new CheckBox();
@@ -54,9 +58,11 @@ namespace QRClipboard.Views
             this.FlipPreviewCheckbox = new CheckBox();
             this.CameraNameLabel = new Label();
             this.CloseButton = new Button();
-            var aboutPage = new TabPage("About QRCopy");
-            var helpPage = new TabPage("How to use QRCopy");
-            var settingsPage = new TabPage("QRCopy Control Panel");
+            var aboutPage = new Panel();
+            var helpPage = new Panel();
+            var settingsPage = new Panel();
+            this.Pages = new[] { aboutPage, helpPage, settingsPage };
+            this.PageTitles = new[] { "About QRCopy", "How to use QRCopy", "QRCopy Control Panel" };
             this.SuspendLayout();
 
             this.AboutLabel.Dock = DockStyle.Fill;
@@ -93,8 +99,11 @@ namespace QRClipboard.Views
             this.CameraNameLabel.SetBounds(12, 100, 380, 24);
             settingsPage.Controls.AddRange(new Control[] { this.AutoCopyCheckbox, this.ShowBlankScreenCheckbox, this.FlipPreviewCheckbox, this.CameraNameLabel });
 
-            this.Pages.Dock = DockStyle.Fill;
-            this.Pages.TabPages.AddRange(new[] { aboutPage, helpPage, settingsPage });
+            foreach (Panel page in this.Pages)
+            {
+                page.Dock = DockStyle.Fill;
+                this.Controls.Add(page);
+            }
 
             this.CloseButton.Dock = DockStyle.Bottom;
             this.CloseButton.DialogResult = DialogResult.OK;
@@ -103,7 +112,6 @@ namespace QRClipboard.Views
             this.AcceptButton = this.CloseButton;
             this.CancelButton = this.CloseButton;
             this.ClientSize = new Size(420, 260);
-            this.Controls.Add(this.Pages);
             this.Controls.Add(this.CloseButton);
             this.FormBorderStyle = FormBorderStyle.FixedDialog;
             this.Icon = Properties.Resources.QR;
