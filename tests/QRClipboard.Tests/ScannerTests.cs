@@ -28,6 +28,13 @@ namespace QRClipboard.Tests
             return folder;
         }
 
+        /// <summary>What the debugger window shows: its event log, stats and image captions.</summary>
+        private static string[] Shown(SpyWindow window, string list)
+        {
+            if (list == "EventsTextBox") return Ui.Field<TextBox>(window, list).Lines;
+            return Ui.Field<ListBox>(window, list).Items.Cast<string>().ToArray();
+        }
+
         /// <summary>The scanner as the program creates it, pointed at a camera, copying nothing by itself.</summary>
         private static QRCodeScanPopup NewScanner(string moniker, bool debugger = false)
         {
@@ -68,13 +75,13 @@ namespace QRClipboard.Tests
                     scanner.Popup();
                     var info = Ui.Field<Label>(scanner, "InfoTextLabel");
                     var spy = Ui.Field<SpyHost>(scanner, "Spy");
-                    Assert.True(Ui.PumpUntil(() => spy.Spy.ImageCaptions.Count(c => c.StartsWith("Processed")) >= 3, 30));
+                    Assert.True(Ui.PumpUntil(() => Shown(spy.Spy, "ImagesListBox").Count(c => c.StartsWith("Processed")) >= 3, 30));
                     Assert.Equal("hold the QR code up to the camera...", info.Text);
                     Assert.False(Ui.Field<Label>(scanner, "ClipboardTextLabel").Visible);
 
                     Ui.Field<Button>(scanner, "StopItAllButton").PerformClick();
                     Assert.True(Ui.PumpUntil(() => info.Text == "click \"start scanning\" to begin...", 10));
-                    Assert.Contains(spy.Spy.Events, e => e.Contains("NO CODE FOUND"));
+                    Assert.True(Ui.PumpUntil(() => Shown(spy.Spy, "EventsTextBox").Any(e => e.Contains("NO CODE FOUND")), 5));
                     scanner.HidePopup();
                 }
             });
@@ -94,10 +101,10 @@ namespace QRClipboard.Tests
                     scanner.Popup();
                     SpyWindow window = Ui.Field<SpyHost>(scanner, "Spy").Spy;
                     Assert.True(window.Visible);
-                    Assert.True(Ui.PumpUntil(() => window.Events.Any(e => e.Contains("QR DECODED:  debugged")), 30));
-                    Assert.Contains(window.Events, e => e.Contains("Loading camera..."));
-                    Assert.Contains(window.ImageCaptions, c => c.StartsWith("Processed") && c.EndsWith("(code found)"));
-                    Assert.True(window.Stats.ContainsKey("Illumination"));
+                    Assert.True(Ui.PumpUntil(() => Shown(window, "EventsTextBox").Any(e => e.Contains("FOUND CODE:  debugged")), 30));
+                    Assert.Contains(Shown(window, "EventsTextBox"), e => e.Contains("Loading camera..."));
+                    Assert.Contains(Shown(window, "ImagesListBox"), c => c.StartsWith("Processed") && c.EndsWith("(code found)"));
+                    Assert.Contains(Shown(window, "StatsListBox"), c => c.StartsWith("Illumination: "));
                     scanner.HidePopup();
                     Assert.True(window.IsDisposed);
                 }

@@ -44,21 +44,6 @@ namespace QRClipboard.Views
             this.FormClosed += (sender, e) => ClearImages();
         }
 
-        public string[] Events
-        {
-            get { lock (sync) return events.ToArray(); }
-        }
-
-        public Dictionary<string, string> Stats
-        {
-            get { lock (sync) return new Dictionary<string, string>(stats); }
-        }
-
-        public string[] ImageCaptions
-        {
-            get { lock (sync) return images.Select(i => i.Key).ToArray(); }
-        }
-
         public void AddEvent(string text)
         {
             lock (sync)

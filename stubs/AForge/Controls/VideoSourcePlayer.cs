@@ -43,11 +43,6 @@ namespace AForge.Controls
             get { return videoSource != null && videoSource.IsRunning; }
         }
 
-        public Bitmap GetCurrentVideoFrame()
-        {
-            lock (frameLock) return currentFrame == null ? null : AForge.Imaging.Image.Clone(currentFrame);
-        }
-
         public void Start()
         {
             if (videoSource == null) return;

@@ -12,8 +12,6 @@ namespace AForge.Math
             this.range = range;
         }
 
-        public int[] Values { get { return values; } }
-
         /// <summary>
         /// The range around the median that holds the given fraction of the values; an empty
         /// histogram gives the median point of the whole range.

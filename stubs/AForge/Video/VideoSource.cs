@@ -47,7 +47,6 @@ namespace AForge.Video
         private Bitmap pending;
         private bool busy;
         private bool stopping;
-        private int framesProcessed;
 
         public AsyncVideoSource(IVideoSource source, bool skipFramesIfBusy)
         {
@@ -57,14 +56,7 @@ namespace AForge.Video
 
         public event NewFrameEventHandler NewFrame;
 
-        public IVideoSource NestedVideoSource { get { return source; } }
-
         public int FramesReceived { get { return source.FramesReceived; } }
-
-        public int FramesProcessed
-        {
-            get { return Interlocked.Exchange(ref framesProcessed, 0); }
-        }
 
         public bool IsRunning
         {
@@ -128,7 +120,6 @@ namespace AForge.Video
                 try
                 {
                     NewFrame?.Invoke(this, new NewFrameEventArgs(frame));
-                    Interlocked.Increment(ref framesProcessed);
                 }
                 finally
                 {

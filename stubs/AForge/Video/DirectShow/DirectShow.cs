@@ -26,8 +26,6 @@ namespace AForge.Video.DirectShow
 
         public event NewFrameEventHandler NewFrame;
 
-        public string Source { get { return moniker; } }
-
         public Size DesiredFrameSize { get; set; }
 
         public int DesiredFrameRate { get; set; }
@@ -87,12 +85,10 @@ namespace AForge.Video.DirectShow
     {
         public FilterInfo(string monikerString)
         {
-            MonikerString = monikerString;
             Name = Path.GetFileName(monikerString);
         }
 
         public string Name { get; private set; }
-        public string MonikerString { get; private set; }
     }
 
     /// <summary>Lists the image files in CAMERA_IMAGES as cameras and returns the one chosen.</summary>

@@ -11,20 +11,18 @@ using System.Text;
 
 namespace AForge.Video.VFW
 {
-    public class AVIWriter : IDisposable
+    public class AVIWriter
     {
+        private const int FrameRate = 25;
+        private readonly string codec;
         private string fileName;
         private int width, height;
         private readonly List<byte[]> frames = new List<byte[]>();
 
         public AVIWriter(string codec)
         {
-            Codec = codec;
-            FrameRate = 25;
+            this.codec = codec;
         }
-
-        public string Codec { get; private set; }
-        public int FrameRate { get; set; }
 
         public void Open(string fileName, int width, int height)
         {
@@ -92,11 +90,6 @@ namespace AForge.Video.VFW
             }
             fileName = null;
             frames.Clear();
-        }
-
-        public void Dispose()
-        {
-            Close();
         }
     }
 }
