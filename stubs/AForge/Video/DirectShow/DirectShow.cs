@@ -63,9 +63,16 @@ namespace AForge.Video.DirectShow
         private void Run()
         {
             Bitmap image;
-            using (var file = new Bitmap(moniker))
+            try
             {
-                image = new Bitmap(file);
+                using (var file = new Bitmap(moniker))
+                {
+                    image = new Bitmap(file);
+                }
+            }
+            catch (ArgumentException)
+            {
+                return; // no such image: like an unplugged camera, it delivers no frames
             }
             int delay = 1000 / System.Math.Max(1, DesiredFrameRate);
             while (!stopRequested)
