@@ -5,6 +5,7 @@ using System.IO;
 using System.Threading;
 using QRClipboard.Domain;
 using QRClipboard.Domain.Imaging;
+using QRClipboard.Lib.ImageProcessing;
 using Xunit;
 
 namespace QRClipboard.Tests
@@ -184,6 +185,41 @@ namespace QRClipboard.Tests
                 Environment.CurrentDirectory = previous;
                 Directory.Delete(folder, true);
             }
+        }
+
+        [Fact]
+        public void ScreenCaptureCopiesTheAskedAreaAndTheWholePrimaryScreen()
+        {
+            Ui.Run(() =>
+            {
+                using (var window = new System.Windows.Forms.Form
+                {
+                    FormBorderStyle = System.Windows.Forms.FormBorderStyle.None,
+                    StartPosition = System.Windows.Forms.FormStartPosition.Manual,
+                    Bounds = new Rectangle(100, 100, 200, 150),
+                    BackColor = Color.Red,
+                    ShowInTaskbar = false
+                })
+                {
+                    window.Show();
+                    Func<Rectangle, Point, int> colourAt = (area, point) =>
+                    {
+                        using (Bitmap capture = ScreenCapture.CaptureScreen(area)) return capture.GetPixel(point.X, point.Y).ToArgb();
+                    };
+                    Assert.True(Ui.PumpUntil(() => colourAt(new Rectangle(150, 150, 1, 1), Point.Empty) == Color.Red.ToArgb(), 5));
+
+                    using (Bitmap edge = ScreenCapture.CaptureScreen(new Rectangle(90, 90, 40, 40)))
+                    {
+                        Assert.Equal(new Size(40, 40), edge.Size);
+                        Assert.Equal(Color.Red.ToArgb(), edge.GetPixel(30, 30).ToArgb());
+                        Assert.NotEqual(Color.Red.ToArgb(), edge.GetPixel(0, 0).ToArgb());
+                    }
+                    using (Bitmap screen = ScreenCapture.CaptureScreen())
+                    {
+                        Assert.Equal(System.Windows.Forms.Screen.PrimaryScreen.Bounds.Size, screen.Size);
+                    }
+                }
+            });
         }
     }
 }
