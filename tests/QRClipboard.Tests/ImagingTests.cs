@@ -202,11 +202,10 @@ namespace QRClipboard.Tests
                 })
                 {
                     window.Show();
-                    Func<Rectangle, Point, int> colourAt = (area, point) =>
+                    Assert.True(Ui.PumpUntil(() =>
                     {
-                        using (Bitmap capture = ScreenCapture.CaptureScreen(area)) return capture.GetPixel(point.X, point.Y).ToArgb();
-                    };
-                    Assert.True(Ui.PumpUntil(() => colourAt(new Rectangle(150, 150, 1, 1), Point.Empty) == Color.Red.ToArgb(), 5));
+                        using (Bitmap inside = ScreenCapture.CaptureScreen(new Rectangle(150, 150, 1, 1))) return inside.GetPixel(0, 0).ToArgb() == Color.Red.ToArgb();
+                    }, 5));
 
                     using (Bitmap edge = ScreenCapture.CaptureScreen(new Rectangle(90, 90, 40, 40)))
                     {
