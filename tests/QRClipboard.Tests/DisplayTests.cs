@@ -86,6 +86,21 @@ namespace QRClipboard.Tests
             {
                 Assert.Equal(new Size(48, 48), small.Size);
             }
+
+            // A text too long for 48 pixels gives a larger code instead of failing.
+            string longText = new string('q', 300);
+            using (Bitmap grown = generator.GenerateQRCode(longText))
+            using (var scaled = new Bitmap(grown.Width * 4, grown.Height * 4))
+            {
+                Assert.True(grown.Width > 48);
+                using (Graphics g = Graphics.FromImage(scaled))
+                {
+                    g.InterpolationMode = System.Drawing.Drawing2D.InterpolationMode.NearestNeighbor;
+                    g.PixelOffsetMode = System.Drawing.Drawing2D.PixelOffsetMode.Half;
+                    g.DrawImage(grown, 0, 0, scaled.Width, scaled.Height);
+                }
+                Assert.Equal(longText, Ui.Decode(scaled));
+            }
         }
 
         [Fact]
@@ -108,7 +123,14 @@ namespace QRClipboard.Tests
                 Assert.False(nothing.TryDecode(true));
                 Assert.False(nothing.HasCode);
                 Assert.Null(nothing.ErrorType);
+
+                // Detection on another image reads that image, not the first one.
+                Assert.False(found.TryDetectFinders(blank, true, out Point[] none));
             }
+
+            var bits = new com.google.zxing.common.BitSource(new sbyte[] { 0x5A });
+            Assert.Equal(2, bits.readBits(3));
+            Assert.Throws<ArgumentException>(() => bits.readBits(6));
         }
     }
 }

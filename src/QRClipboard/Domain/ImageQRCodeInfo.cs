@@ -109,12 +109,8 @@ namespace QRClipboard.Domain
 			try
 			{
 				com.google.zxing.common.DetectorResult dr = null;
-				// The detector is built once from the first image's black matrix and reused
-				// afterwards, so later calls run on that first image's binarized data.
-				if( CodeDetector == null )
-				{
-					CodeDetector = new Detector( last_bbm.BlackMatrix );
-				}
+				// The detector is built anew from this image's black matrix on every call.
+				CodeDetector = new Detector( last_bbm.BlackMatrix );
 				
 				if( deepScan )
 				{
@@ -149,6 +145,7 @@ namespace QRClipboard.Domain
 			catch( com.google.zxing.ReaderException ) { }
 			catch( Exception e )
 			{
+				this.HasError = true;
 				this.ErrorType = e.GetType().FullName;
 				this.ErrorMessage = e.Message;
 			}
@@ -217,6 +214,7 @@ namespace QRClipboard.Domain
 			catch( com.google.zxing.ReaderException ) { }
 			catch( Exception e )
 			{
+				this.HasError = true;
 				this.ErrorType = e.GetType().FullName;
 				this.ErrorMessage = e.Message;
 				// continue

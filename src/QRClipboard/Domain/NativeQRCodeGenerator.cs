@@ -38,8 +38,9 @@ namespace QRClipboard.Domain
             qrSize = 48;
         }
         byteMatrix = rqrCodeWriter.encode(text, BarcodeFormat.QR_CODE, qrSize, qrSize, null);
-        // The bitmap is square at the clamped size, for example 48 by 48 when ImageSize is 20.
-        var resultBitmap = new Bitmap(qrSize, qrSize);
+        // The bitmap takes the matrix's size: the clamped size, for example 48 by 48 when
+        // ImageSize is 20, or larger when the text needs more modules than that holds.
+        var resultBitmap = new Bitmap(byteMatrix.Width, byteMatrix.Height);
         var whiteColor = Color.FromArgb(0, 0, 0);
         for (var y = 0; y < byteMatrix.Height; y++)
         {

@@ -14,16 +14,21 @@ namespace QRClipboard.Domain
         {
 
             AVIWriter writer = new AVIWriter("wmv3");
+            try
+            {
         writer.Open("test.avi", 320, 240);
          
         // create frame image
-        Bitmap image = new Bitmap(320, 240);
+        using (Bitmap image = new Bitmap(320, 240))
  
         // write image/frame
             writer.AddFrame(image); // image
-
+            }
+            finally
+            {
         // close writer
         writer.Close();
+            }
     }
     }
 }

@@ -85,17 +85,16 @@ namespace QRClipboard.Lib.ImageProcessing
                 }
             }
 
-            // The buffer is sized to the chosen screen. Pixels are copied from the primary
-            // screen's bounds into its top-left corner.
+            // The buffer is sized to the chosen screen, and that screen's pixels are copied into it.
             using (var entireScreen = new Bitmap(screenToCapture.Bounds.Width, screenToCapture.Bounds.Height, PixelFormat.Format32bppArgb))
             {
                 using (Graphics gfxAll = Graphics.FromImage(entireScreen))
                 {
-                    gfxAll.CopyFromScreen(System.Windows.Forms.Screen.PrimaryScreen.Bounds.X,
-                                            System.Windows.Forms.Screen.PrimaryScreen.Bounds.Y,
+                    gfxAll.CopyFromScreen(screenToCapture.Bounds.X,
+                                            screenToCapture.Bounds.Y,
                                             0,
                                             0,
-                                            System.Windows.Forms.Screen.PrimaryScreen.Bounds.Size,
+                                            screenToCapture.Bounds.Size,
                                             CopyPixelOperation.SourceCopy);
                 }
 
@@ -104,10 +103,8 @@ namespace QRClipboard.Lib.ImageProcessing
                 if (dstSize == Rectangle.Empty ||
                     dstSize == default(Rectangle))
                 {
-                    // The source rectangle below is read in buffer pixels starting at 0,0. This
-                    // fallback uses desktop coordinates, which match buffer pixels only when the
-                    // screen's origin is 0,0.
-                    dstSize = new Rectangle(screenToCapture.Bounds.X, screenToCapture.Bounds.Y, screenToCapture.Bounds.Width, screenToCapture.Bounds.Height);
+                    // The source rectangle below is read in buffer pixels starting at 0,0.
+                    dstSize = new Rectangle(0, 0, screenToCapture.Bounds.Width, screenToCapture.Bounds.Height);
                 }
 
                 // Ownership passes to the caller. entireScreen is disposed when its using block

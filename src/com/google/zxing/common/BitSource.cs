@@ -33,8 +33,8 @@ namespace com.google.zxing.common
         /// 
 		public int readBits(int numBits)
 		{
-			// 32 is the most bits an int result can hold.
-			if (numBits < 1 || numBits > 32)
+			// 32 is the most bits an int result can hold, and no more than remain can be read.
+			if (numBits < 1 || numBits > 32 || numBits > available())
 			{
 				throw new System.ArgumentException();
 			}
