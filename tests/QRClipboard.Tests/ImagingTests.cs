@@ -2,6 +2,7 @@ using System;
 using System.Drawing;
 using System.Drawing.Imaging;
 using System.IO;
+using System.Linq;
 using System.Threading;
 using QRClipboard.Domain;
 using QRClipboard.Domain.Imaging;
@@ -68,9 +69,12 @@ namespace QRClipboard.Tests
                 Assert.False(pipeline.IlluminationDoubleExpose);
 
                 Thread.Sleep(600);
-                pipeline.Process(frame);
+                Bitmap doubled = pipeline.Process(frame);
                 Assert.Equal(0, pipeline.IlluminationVariant);
                 Assert.True(pipeline.IlluminationDoubleExpose);
+                // Double exposure stretches the top of the window over the output instead of
+                // thresholding it: the white modules come out grey.
+                Assert.InRange(Enumerable.Range(0, doubled.Width).Max(x => doubled.GetPixel(x, doubled.Height / 2).R), 1, 254);
 
                 pipeline.ScanDoubleSize = false;
                 Assert.Equal(new Size(640, 480), pipeline.Process(frame).Size);
@@ -128,6 +132,16 @@ namespace QRClipboard.Tests
                 Bitmap darker = ImageTool.SetGamma(image, 0.5);
                 Assert.InRange(darker.GetPixel(0, 0).R, 38, 40); // 255 * (100/255)^2
             }
+
+            // Colour comes to the 8bpp filters as its luminance, Y = 88 for (200, 40, 40).
+            using (Bitmap colour = Filled(9, 9, Color.FromArgb(200, 40, 40)))
+            {
+                foreach (Bitmap grey in new[] { ImageTool.To8bppGreyscale(colour), ImageTool.SetErosion(colour, 3) })
+                {
+                    Assert.Equal(PixelFormat.Format8bppIndexed, grey.PixelFormat);
+                    Assert.Equal(Color.FromArgb(88, 88, 88).ToArgb(), grey.GetPixel(4, 4).ToArgb());
+                }
+            }
         }
 
         [Fact]
@@ -150,6 +164,10 @@ namespace QRClipboard.Tests
                 Assert.False(processor.LastDecodeFoundCode);
                 Assert.Equal(2, processor.Stats.ScanCount);
                 Assert.Equal(1, processor.Stats.SuccessCount);
+
+                // The default gamma of 1 leaves the rescaled centre mid-grey, not crushed to black.
+                using (Bitmap plain = Frame(null))
+                    Assert.InRange(new MultiplexingImageProcessor.ProcessorConfiguration().Process(plain).GetPixel(320, 240).R, 64, 192);
 
                 ImagePreprocessorResult result = new ImagePreprocessor().Preprocess(frame);
                 Assert.True(result.LastPreprocessCompleted);

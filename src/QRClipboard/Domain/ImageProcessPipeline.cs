@@ -48,7 +48,7 @@ namespace QRClipboard.Domain
 		private Sharpen Sharpener;
 
 		private HorizontalRunLengthSmoothing HorizRunLengthSmoother;
-		private HorizontalRunLengthSmoothing VertRunLengthSmoother;
+		private VerticalRunLengthSmoothing VertRunLengthSmoother;
 
 		private BilateralSmoothing SmoothingFilter;
 
@@ -87,7 +87,10 @@ namespace QRClipboard.Domain
 				result = CropMiddleRect( result, rectsize );
 			}
 
-			result = AdjustIllumination( result );
+			Bitmap adjusted = AdjustIllumination( result );
+			// A centre crop made here is released once the rescaled frame replaces it.
+			if( result != img && result != adjusted ) result.Dispose();
+			result = adjusted;
 			
 			return result;
 		}
@@ -176,23 +179,25 @@ namespace QRClipboard.Domain
 			{
 				if( HorizRunLengthSmoother == null )
 				{
-					// Both passes use HorizontalRunLengthSmoothing with a gap of 2, so the second
-					// pass runs in the same direction as the first.
+					// A horizontal pass, then a vertical one, each with a gap of 2.
 					HorizRunLengthSmoother = new HorizontalRunLengthSmoothing( 2 );
 				}
 				if( VertRunLengthSmoother == null )
 				{
-					VertRunLengthSmoother = new HorizontalRunLengthSmoothing( 2 );
+					VertRunLengthSmoother = new VerticalRunLengthSmoothing( 2 );
 				}
 				// Works on a copy and a Y-channel greyscale version, so the caller's bitmap is
-				// left as it is.
+				// left as it is; each intermediate is disposed once the next replaces it.
 				img = ImageTool.Copy( img );
 				Bitmap temp = ImageTool.ToYChannelGreyscale( img );
+				img.Dispose();
 				img = temp;
 			
 				temp = HorizRunLengthSmoother.Apply(img);
+				img.Dispose();
 				img = temp;
 				temp = VertRunLengthSmoother.Apply(img);
+				img.Dispose();
 				img = temp;
 				temp = null;
 			}
@@ -288,6 +293,7 @@ namespace QRClipboard.Domain
 			{
 				Bitmap cropped = CropMiddleRect( img, ImageSampleCropRectSize );
 				AForge.Range Y = Images.GetIlluminationRange( cropped );
+				if( cropped != img ) cropped.Dispose();
 				VariantTrackerIsEven = VariantTracker % 2 == 0;
 				// Divisor for the widening step: 10 on even tracker values, 20 on odd ones, plus
 				// VariantTracker*IlluminationVariant. With tracker 3 and variant -1 it is 20-3 =
@@ -404,20 +410,22 @@ namespace QRClipboard.Domain
 			{
 				if( IlluminationDoubleExpose )
 				{
-					// Double exposure sets the input Y range from the upper bound alone, at 1.1x
-					// and 0.85x of it, before putting back the normal window for later frames.
-					AForge.Range maxRange = new AForge.Range( Convert.ToSingle( IlluminationRange.Max() ) / 255f * 1.1f, Convert.ToSingle( IlluminationRange.Max() ) / 255f * 0.85f );
+					// Double exposure sets the input Y range from the upper bound alone, from 0.85x
+					// to 1.1x of it, before putting back the normal window for later frames.
+					AForge.Range maxRange = new AForge.Range( Convert.ToSingle( IlluminationRange.Max() ) / 255f * 0.85f, Convert.ToSingle( IlluminationRange.Max() ) / 255f * 1.1f );
 
 					var clone = global::AForge.Imaging.Image.Clone( result, PixelFormat.Format32bppArgb );
 					IlluminationRescaler.InY = maxRange;
 					result = IlluminationRescaler.Apply( clone );
+					clone.Dispose();
 					IlluminationRescaler.InY = new AForge.Range( Convert.ToSingle( IlluminationRange.Min() ) / 255f, Convert.ToSingle( IlluminationRange.Max() ) / 255f );
 
 				}
 				else
 				{
-					result = global::AForge.Imaging.Image.Clone( img, PixelFormat.Format32bppArgb );
-				  result = IlluminationRescaler.Apply( result );
+					Bitmap clone = global::AForge.Imaging.Image.Clone( img, PixelFormat.Format32bppArgb );
+				  result = IlluminationRescaler.Apply( clone );
+					clone.Dispose();
 				}
 			}
 

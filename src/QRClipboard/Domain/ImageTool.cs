@@ -55,9 +55,10 @@ namespace QRClipboard.Domain
             if (null == img) { return null; }
 
             // The "as Bitmap" cast gives null for any Image that is not a Bitmap, such as a
-            // Metafile. The null check below turns that case into an ArgumentException naming the
-            // real type.
-            System.Drawing.Bitmap clone = AForge.Imaging.Image.Clone(img as Bitmap);
+            // Metafile. Nothing is cloned then, and the null check below turns that case into an
+            // ArgumentException naming the real type.
+            System.Drawing.Bitmap source = img as Bitmap;
+            System.Drawing.Bitmap clone = null == source ? null : AForge.Imaging.Image.Clone(source);
             if (null == clone)
             {
                 throw new System.ArgumentException("Cannot clone image type " + img.GetType().FullName + " as a bitmap.");
@@ -205,10 +206,13 @@ namespace QRClipboard.Domain
                 VertRunLengthSmoother = new AForge.Imaging.Filters.VerticalRunLengthSmoothing(2);
             }
             // The input is reduced to the Y (luma) channel first. The run-length smoothers then
-            // work on that 8bpp greyscale result, and each Apply returns a new bitmap.
-            img = ToYChannelGreyscale(img);
-            img = HorizRunLengthSmoother.Apply(img);
-            img = VertRunLengthSmoother.Apply(img);
+            // work on that 8bpp greyscale result, and each Apply returns a new bitmap; the
+            // intermediate ones are disposed once the next is made.
+            System.Drawing.Bitmap grey = ToYChannelGreyscale(img);
+            System.Drawing.Bitmap horizontal = HorizRunLengthSmoother.Apply(grey);
+            grey.Dispose();
+            img = VertRunLengthSmoother.Apply(horizontal);
+            horizontal.Dispose();
 
             return img;
         }
@@ -236,19 +240,19 @@ namespace QRClipboard.Domain
         /// <returns>This is a wrapper for ConservativeSmoothing(kernel) and Apply.</returns>
         public static System.Drawing.Bitmap ConservativeSmooth(System.Drawing.Bitmap img, int kernel)
         {
-            // The smoother is cached from the first call. A later call with a different kernel
-            // still uses the first kernel size.
+            // The smoother is cached, and built again when a call asks for another kernel size.
             if (ImageNeedsConservativeSmoothing)
             {
-                if (ConservativeSmoother == null)
+                if (ConservativeSmoother == null || ConservativeSmoother.KernelSize != kernel)
                 {
                     ConservativeSmoother = new AForge.Imaging.Filters.ConservativeSmoothing(kernel);
                 }
                 // The image is converted to 32bpp RGB before filtering, which yields a copy. The
-                // caller's bitmap is never changed, and both the clone and the filter result are
-                // new images.
-                img = AForge.Imaging.Image.Clone(img, PixelFormat.Format32bppRgb);
-                img = ConservativeSmoother.Apply(img);
+                // caller's bitmap is never changed, the filter result is a new image, and the
+                // clone is disposed once the filter has made it.
+                System.Drawing.Bitmap copy = AForge.Imaging.Image.Clone(img, PixelFormat.Format32bppRgb);
+                img = ConservativeSmoother.Apply(copy);
+                copy.Dispose();
             }
             return img;
         }
@@ -266,15 +270,16 @@ namespace QRClipboard.Domain
             System.Drawing.Bitmap tmp1 = null;
             if (kernel == 2)
             {
-                // new Bitmap(img) makes a copy first. To8bpp can then return that copy instead of
-                // img, so the in-place erosion never touches the caller's image.
-                tmp1 = To8bpp(new System.Drawing.Bitmap(img));
+                // new Bitmap(img) makes a 32bpp copy first, which To8bpp reduces to a new greyscale
+                // image, so the in-place erosion never touches the caller's image and the copy is
+                // disposed.
+                using (var copy = new System.Drawing.Bitmap(img)) tmp1 = To8bpp(copy);
                 var filter = new AForge.Imaging.Filters.BinaryErosion3x3();
                 filter.ApplyInPlace(tmp1);
             }
             else if (kernel == 3)
             {
-                tmp1 = To8bpp(new System.Drawing.Bitmap(img));
+                using (var copy = new System.Drawing.Bitmap(img)) tmp1 = To8bpp(copy);
                 var filter = new AForge.Imaging.Filters.Erosion3x3();
                 filter.ApplyInPlace(tmp1);
             }
@@ -288,7 +293,7 @@ namespace QRClipboard.Domain
                 }
                 else
                 {
-                    tmp1 = To48bpp(new System.Drawing.Bitmap(img));
+                    using (var copy = new System.Drawing.Bitmap(img)) tmp1 = To48bpp(copy);
                 }
                 var filter = new AForge.Imaging.Filters.Erosion();
                 filter.ApplyInPlace(tmp1);
@@ -523,11 +528,11 @@ namespace QRClipboard.Domain
         /// <returns>The converted image</returns>
         public static System.Drawing.Bitmap To8bppGreyscale(System.Drawing.Bitmap bmp)
         {
-            // Any non-greyscale input goes through 16bpp greyscale before 8bpp, so colour is
-            // reduced to luminance instead of being mapped to a palette. The greyscale branch
-            // copies first, so the input is never returned.
+            // To8bpp reduces colour to luminance instead of mapping it to a palette (the graphics
+            // layer cannot convert colour to 16bpp greyscale). The greyscale branch copies first;
+            // an 8bpp indexed input is returned as it is.
             if (bmp.PixelFormat != PixelFormat.Format16bppGrayScale)
-                bmp = To8bpp(To16bppGreyscale(bmp));
+                bmp = To8bpp(bmp);
             else
                 bmp = To8bpp(new System.Drawing.Bitmap(bmp));
             return bmp;
@@ -545,7 +550,8 @@ namespace QRClipboard.Domain
                 return bmp.Clone(new Rectangle(new Point(0, 0), bmp.Size), PixelFormat.Format24bppRgb);
         }
         /// <summary>
-        /// Converts to PixelFormat.Format8bppIndexed
+        /// Converts to PixelFormat.Format8bppIndexed: any other format becomes its Y channel
+        /// greyscale, so 8bpp filters read intensities, not palette indices.
         /// </summary>
         /// <param name="bmp">Bitmap to convert</param>
         /// <returns>The converted image</returns>
@@ -554,7 +560,7 @@ namespace QRClipboard.Domain
             if (bmp.PixelFormat == PixelFormat.Format8bppIndexed)
                 return bmp;
             else
-                return bmp.Clone(new Rectangle(new Point(0, 0), bmp.Size), PixelFormat.Format8bppIndexed);
+                return ToYChannelGreyscale(bmp);
         }
         /// <summary>
         /// Converts to PixelFormat.Format4bppIndexed

@@ -46,10 +46,11 @@ namespace QRClipboard.Domain
 		public static AForge.Range GetIlluminationRange( Bitmap img )
 		{
 			// Copies to 32bpp ARGB first, so the statistics accept any input format and the
-			// caller's bitmap is left as it is.
+			// caller's bitmap is left as it is; the copy is disposed once measured.
 			img = ImageTool.Copy( img, PixelFormat.Format32bppArgb );
 			// setup image statistics:
 			ImageStatisticsYCbCr stat = new ImageStatisticsYCbCr( img );
+			img.Dispose();
 
 			// histogram
 			ContinuousHistogram Y = stat.YWithoutBlack;
@@ -66,6 +67,7 @@ namespace QRClipboard.Domain
 			img = ImageTool.Copy( img, PixelFormat.Format32bppArgb );
 			// setup image statistics:
 			ImageStatisticsYCbCr stat = new ImageStatisticsYCbCr( img );
+			img.Dispose();
 
 			// histogram
 			ContinuousHistogram Y = stat.YWithoutBlack;
@@ -75,7 +77,7 @@ namespace QRClipboard.Domain
 		}
 		
 		/// <summary>
-		/// Works on a 32bpp ARGB copy, so the input bitmap is left as it is.
+		/// Works on a 32bpp ARGB copy, disposed once filtered, so the input bitmap is left as it is.
 		/// </summary>
 		public static Bitmap Contrast( Bitmap img )
 		{
@@ -83,6 +85,7 @@ namespace QRClipboard.Domain
 
 			ContrastCorrection filter = new ContrastCorrection();
 			Bitmap result = filter.Apply( img );
+			img.Dispose();
 
 			return result;
 		}
@@ -93,6 +96,7 @@ namespace QRClipboard.Domain
 
 			ContrastCorrection filter = new ContrastCorrection( factor );
 			Bitmap result = filter.Apply( img );
+			img.Dispose();
 
 			return result;
 		}

@@ -316,14 +316,14 @@ namespace QRClipboard.Domain.Imaging
         public FloatImageProcessParameter InputLightnessShift = new FloatImageProcessParameter(
             initialDefault: 1f, min: 0.65f, max: 1.35f, isContinuousValueRange: true,
             sampleValues: new double[]
-            { 0.65f, 0.75, 0.85f, 0.93f, 1.0, 1.7f, 1.15f, 1.25, 1.35f  });
+            { 0.65f, 0.75, 0.85f, 0.93f, 1.0, 1.05f, 1.15f, 1.25, 1.35f  });
         /// <summary>
         /// Shrink or grow the range of darkness calculated on the sample.
         /// </summary>
         public FloatImageProcessParameter InputDarknessShift = new FloatImageProcessParameter(
             initialDefault: 1f, min: 0.65f, max: 1.35f, isContinuousValueRange: true,
             sampleValues: new double[]
-            { 0.65f, 0.75, 0.85f, 0.93f, 1.0, 1.7f, 1.15f, 1.25, 1.35f });
+            { 0.65f, 0.75, 0.85f, 0.93f, 1.0, 1.05f, 1.15f, 1.25, 1.35f });
         /// <summary>
         /// Apply gamma correction to image.
         /// </summary>
@@ -385,7 +385,7 @@ namespace QRClipboard.Domain.Imaging
         /// <summary>
         /// Apply gamma correction to image.
         /// </summary>
-        public float InputGammaShift = 0f;
+        public float InputGammaShift = 1f;
         /// <summary>
         /// A value of 0 turns smoothing off in Process. Any other value is passed to
         /// ConservativeSmooth as a kernel size.
