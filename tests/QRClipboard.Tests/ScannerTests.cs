@@ -79,6 +79,15 @@ namespace QRClipboard.Tests
                     Assert.Equal("hold the QR code up to the camera...", info.Text);
                     Assert.False(Ui.Field<Label>(scanner, "ClipboardTextLabel").Visible);
 
+                    // Resizing while scanning keeps the player's zoom (it follows the window's
+                    // anchors only) and the frames coming.
+                    var player = Ui.Field<Control>(scanner, "videoSourcePlayer");
+                    Size playerSize = player.Size;
+                    long scans = Ui.Field<long>(scanner, "scanCount");
+                    scanner.Size = new Size(scanner.Width + 30, scanner.Height + 20);
+                    Assert.Equal(new Size(playerSize.Width + 30, playerSize.Height + 20), player.Size);
+                    Assert.True(Ui.PumpUntil(() => Ui.Field<long>(scanner, "scanCount") > scans + 2, 10));
+
                     Ui.Field<Button>(scanner, "StopItAllButton").PerformClick();
                     Assert.True(Ui.PumpUntil(() => info.Text == "click \"start scanning\" to begin...", 10));
                     Assert.True(Ui.PumpUntil(() => Shown(spy.Spy, "EventsTextBox").Any(e => e.Contains("NO CODE FOUND")), 5));

@@ -235,9 +235,8 @@ namespace QRClipboard.Domain
         /// <param name="secondsToDisplayFor">The seconds to display for.</param>
         public void ShowBalloonMessage(string title, string message, int secondsToDisplayFor)
         {
-            // NotifyIcon.ShowBalloonTip takes its timeout in milliseconds; the value is passed
-            // through unchanged.
-            notifyIcon.ShowBalloonTip(secondsToDisplayFor, title, message, ToolTipIcon.Info);
+            // NotifyIcon.ShowBalloonTip takes its timeout in milliseconds.
+            notifyIcon.ShowBalloonTip(secondsToDisplayFor * 1000, title, message, ToolTipIcon.Info);
         }
         
         /// <summary>

@@ -139,18 +139,24 @@ namespace QRClipboard.Views
 
             isPoppingUp = true;
 
-            if (Enabled)
+            try
             {
-                IsActive = true;
+                if (Enabled)
+                {
+                    IsActive = true;
 
-                WindowState = FormWindowState.Normal;
-                Opacity = 1.0;
-                Visible = true;
+                    WindowState = FormWindowState.Normal;
+                    Opacity = 1.0;
+                    Visible = true;
 
-                ShowCurrentClipboardText();
+                    ShowCurrentClipboardText();
+                }
             }
-
-            isPoppingUp = false;
+            finally
+            {
+                // Cleared even when the clipboard read throws, so later popups still work.
+                isPoppingUp = false;
+            }
         }
 
         /// <summary>
@@ -464,10 +470,10 @@ namespace QRClipboard.Views
                 SystemTrayApplicationContext.Instance.IsCloseUserRequested = true;
             }
 
-            bool isConfirmed = true;
+            bool isConfirmed = !isSystemShutdown;
 
-            // Since isConfirmed is always true, closing is always cancelled and the window is only
-            // hidden.
+            // A user's close is cancelled and the window is only hidden; a system shutdown or the
+            // task manager closes it.
             e.Cancel = isConfirmed;
             SystemTrayApplicationContext.Instance.IsCloseUserRequested = isConfirmed; // if cancelling close, set this to confirmed result
 

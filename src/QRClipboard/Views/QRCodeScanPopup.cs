@@ -117,10 +117,9 @@ namespace QRClipboard.Views
 						// only preserve saved window state on the screen (not when minimised or otherwise)
 						QRClipboard.Domain.Configuration.CodeScanWindowState = QRClipboard.Domain.UI.SerializeWindowBounds(this);
 
-						// A new agent is built for the new viewport size. Its constructor
-						// subscribes again to the form's FormClosed, Deactivate and VisibleChanged
-						// events and to the player's NewFrame.
-						capagent = new FormCaptureAgent(this, this.videoSourcePlayer, this.CaptureViewportPanel.Size);
+						// The agent keeps running and takes the new viewport size, so its frames
+						// and handlers stay as they are and the player is not scaled again.
+						capagent.Viewport = this.CaptureViewportPanel.Size;
 						this.PlaybackScaleFactorDescaleFilter = capagent.GetPlaybackScaleUndoFilter();
 					}
 
@@ -549,8 +548,9 @@ namespace QRClipboard.Views
         private void CopyTextToClipboard(string text)
         {
 			// The clipboard always gets scannedCodeDecodedText; the text argument only feeds the
-			// balloon. Clipboard.SetText throws ArgumentNullException for null or empty text.
-			Clipboard.SetText(this.scannedCodeDecodedText);
+			// balloon. Clipboard.SetText throws for null or empty text, so an empty decode is not
+			// copied.
+			if (!String.IsNullOrEmpty(this.scannedCodeDecodedText)) { Clipboard.SetText(this.scannedCodeDecodedText); }
             this.isLastSCanCopiedToClipboard = true;
 
 			text = " " + Environment.NewLine +
@@ -733,9 +733,8 @@ namespace QRClipboard.Views
 
 							TimeSpan scanTime = DateTime.Now.Subtract(dtScanStart);
 							if (Spy != null) { Spy.LogDecodeProcessingRate(FrameRate, this); }
-							// TimeSpan.Milliseconds is only the 0–999 millisecond component. A 1.2
-							// s scan logs 200.
-							if (Spy != null) { Spy.LogDecodeTimeInMs(scanTime.Milliseconds, this); }
+							// The whole scan time in milliseconds: a 1.2 s scan logs 1200.
+							if (Spy != null) { Spy.LogDecodeTimeInMs(Convert.ToInt32(scanTime.TotalMilliseconds), this); }
 
 							if (!isImageMonitoringActive)
 							{
@@ -749,20 +748,25 @@ namespace QRClipboard.Views
 								isCodeFound = true;
 								isStopRequested = true;
 
-								// clean up previous result image, if avail
-								Image bm = WebcamPreviewPictureBox.Image;
-								WebcamPreviewPictureBox.Image = null;
-								if (bm != null) { bm.Dispose(); }
-
-								// keep the decoded image to show it once the camera has stopped
-								Bitmap displaybitmap = ImageTool.Copy(codeImage.ProcessedImage);
-								// The saved frame is only zoomed into the box when playback is
-								// magnified and the frame is smaller than the box in both
-								// dimensions.
-								if (PlaybackScaleFactor > 1.001f && displaybitmap.Width < this.WebcamPreviewPictureBox.Width && displaybitmap.Height < this.WebcamPreviewPictureBox.Height)
+								// The preview box belongs to the UI thread, so it is read and changed there.
+								Bitmap displaybitmap = null;
+								this.Invoke((MethodInvoker)delegate
 								{
-									WebcamPreviewPictureBox.SizeMode = PictureBoxSizeMode.Zoom;
-								}
+									// clean up previous result image, if avail
+									Image bm = WebcamPreviewPictureBox.Image;
+									WebcamPreviewPictureBox.Image = null;
+									if (bm != null) { bm.Dispose(); }
+
+									// keep the decoded image to show it once the camera has stopped
+									displaybitmap = ImageTool.Copy(codeImage.ProcessedImage);
+									// The saved frame is only zoomed into the box when playback is
+									// magnified and the frame is smaller than the box in both
+									// dimensions.
+									if (PlaybackScaleFactor > 1.001f && displaybitmap.Width < this.WebcamPreviewPictureBox.Width && displaybitmap.Height < this.WebcamPreviewPictureBox.Height)
+									{
+										WebcamPreviewPictureBox.SizeMode = PictureBoxSizeMode.Zoom;
+									}
+								});
 								this.SuccessfulScanCameraView = displaybitmap;
 								displaybitmap = null;
 
@@ -789,12 +793,16 @@ namespace QRClipboard.Views
 							{
 								// A miss clears the preview and the stored geometry, so bounds
 								// from an earlier frame are never kept.
-								WebcamPreviewPictureBox.Image = null;
+								this.BeginInvoke((MethodInvoker)delegate { WebcamPreviewPictureBox.Image = null; });
 								this.LatestBounds = new Point[0];
 								this.LatestFinderPoints = new Point[0];
 								this.LatestFinderPointsMirrored = new Point[0];
 							}
 						}
+
+						// the frame and its processed image are done with (the result keeps a copy)
+						if (codeImage.ProcessedImage != null && codeImage.ProcessedImage != rawImage) { codeImage.ProcessedImage.Dispose(); }
+						rawImage.Dispose();
 					}
 
 					if (isStopRequested || !isImageMonitoringActive)
@@ -1144,6 +1152,8 @@ namespace QRClipboard.Views
 							gotDevice = true;
 						}
 					}
+
+					form.Dispose();
 
 					// make sure the device label reflects the last chosen device
 					this.ShowLastDeviceMoniker();
@@ -2037,6 +2047,8 @@ namespace QRClipboard.Views
 
     		private AsyncVideoSource AsyncVideo = null;
     		private Bitmap LastFrame = null;
+    		// Held while LastFrame is drawn, replaced or disposed, which happens on three threads.
+    		private readonly object LastFrameLock = new object();
 
             /// <summary>
             /// Zooms the player by PlaybackScaleFactor and centres it in the viewport. Example:
@@ -2123,24 +2135,28 @@ namespace QRClipboard.Views
 			    // capture a zoomed-out image centred on the video frame, ie. we undo the
 			    // playback zoom and recapture the inner viewport that we're directly looking at
 
-				Bitmap bmpRaw = this.LastFrame;
+				Bitmap bmpRaw;
 				sourceVideoCaptureSize = Size.Empty;
 				sourceVideoCaptureOffset = Point.Empty;
-				if (bmpRaw != null)
+				lock (this.LastFrameLock)
 				{
-					int captureWidth = Convert.ToInt32(this.Viewport.Width / this.QRCaptureForm.PlaybackScaleFactor) + 32;
-					int captureHeight = Convert.ToInt32(this.Viewport.Height / this.QRCaptureForm.PlaybackScaleFactor) + 32;
-					Bitmap tmp = new Bitmap(captureWidth, captureHeight);
-					Graphics g = Graphics.FromImage(tmp);
-					// When the frame is smaller than the capture area, the offset goes negative
-					// and the uncovered margin of the new bitmap stays transparent.
-					Point drawpoint = new Point(-1 * ((bmpRaw.Width - captureWidth) / 2), -1 * (bmpRaw.Height - captureHeight) / 2);
-					sourceVideoCaptureSize = bmpRaw.Size;
-					sourceVideoCaptureOffset = new Point((bmpRaw.Width - captureWidth) / 2, (bmpRaw.Height - captureHeight) / 2);
-					g.DrawImageUnscaled(bmpRaw, drawpoint);
-					g.Save();
-					g.Dispose();
-					bmpRaw = tmp;
+					bmpRaw = this.LastFrame;
+					if (bmpRaw != null)
+					{
+						int captureWidth = Convert.ToInt32(this.Viewport.Width / this.QRCaptureForm.PlaybackScaleFactor) + 32;
+						int captureHeight = Convert.ToInt32(this.Viewport.Height / this.QRCaptureForm.PlaybackScaleFactor) + 32;
+						Bitmap tmp = new Bitmap(captureWidth, captureHeight);
+						Graphics g = Graphics.FromImage(tmp);
+						// When the frame is smaller than the capture area, the offset goes negative
+						// and the uncovered margin of the new bitmap stays transparent.
+						Point drawpoint = new Point(-1 * ((bmpRaw.Width - captureWidth) / 2), -1 * (bmpRaw.Height - captureHeight) / 2);
+						sourceVideoCaptureSize = bmpRaw.Size;
+						sourceVideoCaptureOffset = new Point((bmpRaw.Width - captureWidth) / 2, (bmpRaw.Height - captureHeight) / 2);
+						g.DrawImageUnscaled(bmpRaw, drawpoint);
+						g.Save();
+						g.Dispose();
+						bmpRaw = tmp;
+					}
 				}
 
 				return bmpRaw;
@@ -2253,6 +2269,7 @@ namespace QRClipboard.Views
 					// free camera, remove video source
 					this.Player.VideoSource = null;
 
+                    lock (this.LastFrameLock)
                     if (this.LastFrame != null)
                     {
                         Bitmap bm = this.LastFrame;
@@ -2329,8 +2346,13 @@ namespace QRClipboard.Views
             private void AsyncVideo_NewFrame(object sender, NewFrameEventArgs eventArgs)
             {
                 // AForge reuses or frees the event's frame after the handler returns, so a clone
-                // is kept for GetRawFrame.
-                this.LastFrame = AForge.Imaging.Image.Clone(eventArgs.Frame);
+                // is kept for GetRawFrame; the clone it replaces is disposed.
+                Bitmap frame = AForge.Imaging.Image.Clone(eventArgs.Frame);
+                lock (this.LastFrameLock)
+                {
+                    if (this.LastFrame != null) { this.LastFrame.Dispose(); }
+                    this.LastFrame = frame;
+                }
             }
 
 			/// <summary>
