@@ -748,8 +748,9 @@ namespace QRClipboard.Views
 								isCodeFound = true;
 								isStopRequested = true;
 
+								// keep the decoded image to show it once the camera has stopped
+								Bitmap displaybitmap = ImageTool.Copy(codeImage.ProcessedImage);
 								// The preview box belongs to the UI thread, so it is read and changed there.
-								Bitmap displaybitmap = null;
 								this.Invoke((MethodInvoker)delegate
 								{
 									// clean up previous result image, if avail
@@ -757,8 +758,6 @@ namespace QRClipboard.Views
 									WebcamPreviewPictureBox.Image = null;
 									if (bm != null) { bm.Dispose(); }
 
-									// keep the decoded image to show it once the camera has stopped
-									displaybitmap = ImageTool.Copy(codeImage.ProcessedImage);
 									// The saved frame is only zoomed into the box when playback is
 									// magnified and the frame is smaller than the box in both
 									// dimensions.
