@@ -110,7 +110,7 @@ namespace QRClipboard.Tests
             generator.ImageSize = 200;
             var found = new ImageQRCodeInfo { Image = generator.GenerateQRCode("info text") };
             Assert.True(found.TryDetectFinders(true));
-            Assert.True(found.FindorCoordinates.Length >= 3);
+            Assert.True(found.FinderCoordinates.Length >= 3);
             Assert.True(found.TryDecode(false));
             Assert.Equal("info text", found.CodeText);
             Assert.True(found.CodeCoordinates.Length >= 3);

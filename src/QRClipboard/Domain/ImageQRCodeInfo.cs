@@ -37,7 +37,7 @@ namespace QRClipboard.Domain
 		/// Finder results are written only through the out parameter of the overload taking no
 		/// image.
 		/// </summary>
-		public Point[] FindorCoordinates = new Point[0];
+		public Point[] FinderCoordinates = new Point[0];
 
 		public bool HasCode = false;
 		public string CodeText;
@@ -54,20 +54,20 @@ namespace QRClipboard.Domain
 
 		private Bitmap lastInputImage;
 		// converted from result to zxing bitmap
-		private LuminanceSource last_lsrc;
+		private LuminanceSource lastLuminanceSource;
 
 		// converted source to binarizer
-		private Binarizer last_binerizer;
+		private Binarizer lastBinarizer;
 
 		// binary bitmap for output
-		private BinaryBitmap last_bbm;
+		private BinaryBitmap lastBinaryBitmap;
 
 
 
 
 		public bool TryDetectFinders( bool deepScan )
 		{
-			return TryDetectFinders( this.Image, deepScan, out this.FindorCoordinates );
+			return TryDetectFinders( this.Image, deepScan, out this.FinderCoordinates );
 		}
 		
 		public bool TryDecode( bool deepScan )
@@ -101,16 +101,16 @@ namespace QRClipboard.Domain
 			code = String.Empty;
 			
 			lastInputImage = image;
-			last_lsrc = new RGBLuminanceSource( image, image.Width, image.Height );
-			last_binerizer = new HybridBinarizer( last_lsrc );
-			last_bbm = new BinaryBitmap( last_binerizer );
+			lastLuminanceSource = new RGBLuminanceSource( image, image.Width, image.Height );
+			lastBinarizer = new HybridBinarizer( lastLuminanceSource );
+			lastBinaryBitmap = new BinaryBitmap( lastBinarizer );
 			
 			/* and here's a detector which optimizes the reading to the QR code features. */
 			try
 			{
 				com.google.zxing.common.DetectorResult dr = null;
 				// The detector is built anew from this image's black matrix on every call.
-				CodeDetector = new Detector( last_bbm.BlackMatrix );
+				CodeDetector = new Detector( lastBinaryBitmap.BlackMatrix );
 				
 				if( deepScan )
 				{
@@ -130,7 +130,7 @@ namespace QRClipboard.Domain
 
 				List< Point> pointsList = new List<Point>();
 				int x, y;
-				foreach( ResultPoint pnt in ( dr as com.google.zxing.common.DetectorResult ).Points )
+				foreach( ResultPoint pnt in dr.Points )
 				{
 					x = Convert.ToInt32( pnt.X );
 					y = Convert.ToInt32( pnt.Y );
@@ -162,12 +162,12 @@ namespace QRClipboard.Domain
 			code = String.Empty;
 			// The binarized data is rebuilt only when the bitmap reference changes, so a bitmap
 			// edited in place after an earlier call is read from stale data.
-			if( lastInputImage != image || last_lsrc == null )
+			if( lastInputImage != image || lastLuminanceSource == null )
 			{
 				lastInputImage = image;
-				last_lsrc = new RGBLuminanceSource( image, image.Width, image.Height );
-				last_binerizer = new HybridBinarizer( last_lsrc );
-				last_bbm = new BinaryBitmap( last_binerizer );
+				lastLuminanceSource = new RGBLuminanceSource( image, image.Width, image.Height );
+				lastBinarizer = new HybridBinarizer( lastLuminanceSource );
+				lastBinaryBitmap = new BinaryBitmap( lastBinarizer );
 			}
 			try
 			{
@@ -185,11 +185,11 @@ namespace QRClipboard.Domain
 						DecoderHints = new Hashtable();
 						DecoderHints.Add( DecodeHintType.TRY_HARDER, DecodeHintType.TRY_HARDER );
 					}
-					zResult = CodeReader.decode( last_bbm, DecoderHints );
+					zResult = CodeReader.decode( lastBinaryBitmap, DecoderHints );
 				}
 				else
 				{
-					zResult = CodeReader.decode( last_bbm );
+					zResult = CodeReader.decode( lastBinaryBitmap );
 				}
 
 				// Only QR_CODE results count; on success, null text yields an empty string.

@@ -52,7 +52,7 @@ namespace QRClipboard.Domain
             this.IsCodeFound = info.TryDecode(true);
             this.DecodedText = info.CodeText ?? String.Empty;
             this.CodeBoundingCoordinates = info.CodeCoordinates;
-            this.LocatorCoordinates = info.FindorCoordinates;
+            this.LocatorCoordinates = info.FinderCoordinates;
 
             int width = this.ProcessedImage.Width;
             this.MaxCoordinates = new Point(width, this.ProcessedImage.Height);

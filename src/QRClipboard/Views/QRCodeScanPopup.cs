@@ -29,7 +29,7 @@ namespace QRClipboard.Views
 		private bool isStopRequested;
 		private bool isStopping;
 		private bool isFlipPreview;
-		private bool isLastSCanCopiedToClipboard;
+		private bool isLastScanCopiedToClipboard;
 		private bool isTryHalfSizeImageSamplesEnabled;
 		private bool isPreparingVideoDevice;
 		private long scanCount;
@@ -78,7 +78,7 @@ namespace QRClipboard.Views
 			this.PlaybackScaleFactor = Configuration.CaptureDevicePlaybackZoom;
 				
 			// Shown as a whole percentage, e.g. 1.7 becomes "170 %".
-			this.DislayStatsZoomValLabel.Text = Convert.ToInt32(this.PlaybackScaleFactor * 100).ToString() + " %";
+			this.DisplayStatsZoomValLabel.Text = Convert.ToInt32(this.PlaybackScaleFactor * 100).ToString() + " %";
 
 			// Must come after PlaybackScaleFactor is set, because the agent's constructor reads it
 			// to scale and centre the player. It also needs videoSourcePlayer and the panel
@@ -299,7 +299,7 @@ namespace QRClipboard.Views
 
 			this.isCodeFound = false;
 			this.isStopRequested = false;
-            this.isLastSCanCopiedToClipboard = false;
+            this.isLastScanCopiedToClipboard = false;
 			RunItAllButton.Enabled = false;
 			StopItAllButton.Enabled = false;
 			RunItAllButton.Visible = false;
@@ -366,8 +366,8 @@ namespace QRClipboard.Views
 
 			RunItAllButton.Visible = false;
 			StopItAllButton.Visible = true;
-			this.DislayStatsScanRateValLabel.Text = "";
-			this.DislayStatsScanTypeValLabel.Text = "";
+			this.DisplayStatsScanRateValLabel.Text = "";
+			this.DisplayStatsScanTypeValLabel.Text = "";
 			this.DisplayStatsResamplingFiltersStatLabel.Text = "";
 
             ClearBlankScreen();
@@ -510,10 +510,10 @@ namespace QRClipboard.Views
 					// frames/sec".
 					double camframerate = capagent.FramesPerSecond;
 					string msg = camframerate.ToString("0") + " > " + this.FrameRate.ToString("0.0") + " frames/sec";
-					this.DislayStatsScanRateValLabel.Text = msg;
+					this.DisplayStatsScanRateValLabel.Text = msg;
 				    Spy.LogEvent(this, "DECODE SCAN FPS: " + msg);
 
-				    this.DislayStatsScanTypeValLabel.Text = this.ScanTypeThis;
+				    this.DisplayStatsScanTypeValLabel.Text = this.ScanTypeThis;
 				    Spy.LogEvent(this, "DECODE SCAN TYPE: " + this.ScanTypeThis);
 				    this.DisplayStatsResamplingFiltersStatLabel.Text = this.FilterTypeThis;
 				    Spy.LogEvent(this, "DECODE SCAN FILTER: " + this.FilterTypeThis);
@@ -551,7 +551,7 @@ namespace QRClipboard.Views
 			// balloon. Clipboard.SetText throws for null or empty text, so an empty decode is not
 			// copied.
 			if (!String.IsNullOrEmpty(this.scannedCodeDecodedText)) { Clipboard.SetText(this.scannedCodeDecodedText); }
-            this.isLastSCanCopiedToClipboard = true;
+            this.isLastScanCopiedToClipboard = true;
 
 			text = " " + Environment.NewLine +
 				   text + Environment.NewLine +
@@ -669,7 +669,7 @@ namespace QRClipboard.Views
 						QRCodeImage codeImage = new QRCodeImage(rawImage);
 						codeImage.Spy.Spy = Spy.Spy;
 
-						string deCodeDecodedContent = String.Empty;
+						string decodedContent = String.Empty;
 						DateTime dtScanStart = DateTime.Now;
 
 						if (this.isDecodingActive)
@@ -744,7 +744,7 @@ namespace QRClipboard.Views
 							if (bCodeFound)
 							{
 								scannedCodeDecodedText = codeImage.DecodedText;
-								deCodeDecodedContent = scannedCodeDecodedText;
+								decodedContent = scannedCodeDecodedText;
 								isCodeFound = true;
 								isStopRequested = true;
 
@@ -785,7 +785,7 @@ namespace QRClipboard.Views
 									}
 								}
 
-								Spy.LogEvent(this, "QR DECODED:  " + deCodeDecodedContent + " (" + scanTime.TotalMilliseconds.ToString() + "ms scan time; " + scanCount.ToString() + " scans in total so far)");
+								Spy.LogEvent(this, "QR DECODED:  " + decodedContent + " (" + scanTime.TotalMilliseconds.ToString() + "ms scan time; " + scanCount.ToString() + " scans in total so far)");
 								Spy.LogEvent(this, "VIDEO PLAYBACK SCALE:  " + PlaybackScaleFactor.ToString());
 							}
 							else
@@ -843,13 +843,13 @@ namespace QRClipboard.Views
 					{
 						rawImage = pipe.Process(rawImage);
 
-						string deCodeDecodedContent = String.Empty;
+						string decodedContent = String.Empty;
 						DateTime dtScanStart = DateTime.Now;
 
 						if (this.isDecodingActive)
 						{
 							System.Drawing.Point[] boundary = new System.Drawing.Point[0];
-							bCodeFound = TryDetectCodeWithinImage(rawImage, out deCodeDecodedContent, out boundary);
+							bCodeFound = TryDetectCodeWithinImage(rawImage, out decodedContent, out boundary);
 
 							scanCount++;
 							if (TicksLastFrame < 1000 && TicksThisFrame < 1000)
@@ -891,7 +891,7 @@ namespace QRClipboard.Views
 
 							if (bCodeFound)
 							{
-								scannedCodeDecodedText = deCodeDecodedContent;
+								scannedCodeDecodedText = decodedContent;
 								isCodeFound = true;
 								isStopRequested = true;
 
@@ -911,7 +911,7 @@ namespace QRClipboard.Views
 
 								rawImage.Dispose();
 
-								Spy.LogEvent(this, "QR DECODED:  " + deCodeDecodedContent + " (" + scanTime.TotalMilliseconds.ToString() + "ms scan time; " + scanCount.ToString() + " scans in total so far)");
+								Spy.LogEvent(this, "QR DECODED:  " + decodedContent + " (" + scanTime.TotalMilliseconds.ToString() + "ms scan time; " + scanCount.ToString() + " scans in total so far)");
 								Spy.LogEvent(this, "VIDEO PLAYBACK SCALE:  " + PlaybackScaleFactor.ToString());
 								if (this.IlluminationRescaler != null)
 								{
@@ -1390,9 +1390,9 @@ namespace QRClipboard.Views
 		private System.Windows.Forms.Panel DisplayStatsPanel;
 		private System.Windows.Forms.Label DisplayStatsCaptionsLabel;
 		public System.Windows.Forms.Label DisplayStatsResamplingFiltersStatLabel;
-		public System.Windows.Forms.Label DislayStatsScanTypeValLabel;
-		public System.Windows.Forms.Label DislayStatsScanRateValLabel;
-		public System.Windows.Forms.Label DislayStatsZoomValLabel;
+		public System.Windows.Forms.Label DisplayStatsScanTypeValLabel;
+		public System.Windows.Forms.Label DisplayStatsScanRateValLabel;
+		public System.Windows.Forms.Label DisplayStatsZoomValLabel;
 		private System.Windows.Forms.Panel ScanOptionsPanel;
 		private System.Windows.Forms.CheckBox CorrectLuminanceCheckbox;
 		private System.Windows.Forms.CheckBox FlipPreviewCheckbox;
@@ -1443,9 +1443,9 @@ namespace QRClipboard.Views
 			this.FormDisposeTimer = new System.Windows.Forms.Timer(this.components);
 			this.DisplayStatsPanel = new System.Windows.Forms.Panel();
 			this.DisplayStatsResamplingFiltersStatLabel = new System.Windows.Forms.Label();
-			this.DislayStatsScanTypeValLabel = new System.Windows.Forms.Label();
-			this.DislayStatsScanRateValLabel = new System.Windows.Forms.Label();
-			this.DislayStatsZoomValLabel = new System.Windows.Forms.Label();
+			this.DisplayStatsScanTypeValLabel = new System.Windows.Forms.Label();
+			this.DisplayStatsScanRateValLabel = new System.Windows.Forms.Label();
+			this.DisplayStatsZoomValLabel = new System.Windows.Forms.Label();
 			this.DisplayStatsCaptionsLabel = new System.Windows.Forms.Label();
 			this.ScanOptionsPanel = new System.Windows.Forms.Panel();
 			this.CorrectLuminanceCheckbox = new System.Windows.Forms.CheckBox();
@@ -1768,9 +1768,9 @@ namespace QRClipboard.Views
 			// 
 			this.DisplayStatsPanel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
 			this.DisplayStatsPanel.Controls.Add(this.DisplayStatsResamplingFiltersStatLabel);
-			this.DisplayStatsPanel.Controls.Add(this.DislayStatsScanTypeValLabel);
-			this.DisplayStatsPanel.Controls.Add(this.DislayStatsScanRateValLabel);
-			this.DisplayStatsPanel.Controls.Add(this.DislayStatsZoomValLabel);
+			this.DisplayStatsPanel.Controls.Add(this.DisplayStatsScanTypeValLabel);
+			this.DisplayStatsPanel.Controls.Add(this.DisplayStatsScanRateValLabel);
+			this.DisplayStatsPanel.Controls.Add(this.DisplayStatsZoomValLabel);
 			this.DisplayStatsPanel.Controls.Add(this.DisplayStatsCaptionsLabel);
 			this.DisplayStatsPanel.Location = new System.Drawing.Point(325, 236);
 			this.DisplayStatsPanel.Name = "DisplayStatsPanel";
@@ -1792,50 +1792,50 @@ namespace QRClipboard.Views
 			this.DisplayStatsResamplingFiltersStatLabel.Text = "none";
 			this.DisplayStatsResamplingFiltersStatLabel.Visible = false;
 			// 
-			// DislayStatsScanTypeValLabel
+			// DisplayStatsScanTypeValLabel
 			// 
-			this.DislayStatsScanTypeValLabel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-			this.DislayStatsScanTypeValLabel.CausesValidation = false;
-			this.DislayStatsScanTypeValLabel.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-			this.DislayStatsScanTypeValLabel.Font = new System.Drawing.Font("Segoe UI Light", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-			this.DislayStatsScanTypeValLabel.ForeColor = System.Drawing.SystemColors.HotTrack;
-			this.DislayStatsScanTypeValLabel.Location = new System.Drawing.Point(107, 27);
-			this.DislayStatsScanTypeValLabel.Name = "DislayStatsScanTypeValLabel";
-			this.DislayStatsScanTypeValLabel.Padding = new System.Windows.Forms.Padding(2, 0, 2, 0);
-			this.DislayStatsScanTypeValLabel.Size = new System.Drawing.Size(147, 13);
-			this.DislayStatsScanTypeValLabel.TabIndex = 38;
-			this.DislayStatsScanTypeValLabel.Text = "raw video feed";
-			this.DislayStatsScanTypeValLabel.Visible = false;
+			this.DisplayStatsScanTypeValLabel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+			this.DisplayStatsScanTypeValLabel.CausesValidation = false;
+			this.DisplayStatsScanTypeValLabel.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+			this.DisplayStatsScanTypeValLabel.Font = new System.Drawing.Font("Segoe UI Light", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+			this.DisplayStatsScanTypeValLabel.ForeColor = System.Drawing.SystemColors.HotTrack;
+			this.DisplayStatsScanTypeValLabel.Location = new System.Drawing.Point(107, 27);
+			this.DisplayStatsScanTypeValLabel.Name = "DisplayStatsScanTypeValLabel";
+			this.DisplayStatsScanTypeValLabel.Padding = new System.Windows.Forms.Padding(2, 0, 2, 0);
+			this.DisplayStatsScanTypeValLabel.Size = new System.Drawing.Size(147, 13);
+			this.DisplayStatsScanTypeValLabel.TabIndex = 38;
+			this.DisplayStatsScanTypeValLabel.Text = "raw video feed";
+			this.DisplayStatsScanTypeValLabel.Visible = false;
 			// 
-			// DislayStatsScanRateValLabel
+			// DisplayStatsScanRateValLabel
 			// 
-			this.DislayStatsScanRateValLabel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-			this.DislayStatsScanRateValLabel.CausesValidation = false;
-			this.DislayStatsScanRateValLabel.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-			this.DislayStatsScanRateValLabel.Font = new System.Drawing.Font("Segoe UI Light", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-			this.DislayStatsScanRateValLabel.ForeColor = System.Drawing.SystemColors.HotTrack;
-			this.DislayStatsScanRateValLabel.Location = new System.Drawing.Point(107, 14);
-			this.DislayStatsScanRateValLabel.Name = "DislayStatsScanRateValLabel";
-			this.DislayStatsScanRateValLabel.Padding = new System.Windows.Forms.Padding(2, 0, 2, 0);
-			this.DislayStatsScanRateValLabel.Size = new System.Drawing.Size(147, 13);
-			this.DislayStatsScanRateValLabel.TabIndex = 37;
-			this.DislayStatsScanRateValLabel.Text = "0 frames/sec";
-			this.DislayStatsScanRateValLabel.Visible = false;
+			this.DisplayStatsScanRateValLabel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+			this.DisplayStatsScanRateValLabel.CausesValidation = false;
+			this.DisplayStatsScanRateValLabel.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+			this.DisplayStatsScanRateValLabel.Font = new System.Drawing.Font("Segoe UI Light", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+			this.DisplayStatsScanRateValLabel.ForeColor = System.Drawing.SystemColors.HotTrack;
+			this.DisplayStatsScanRateValLabel.Location = new System.Drawing.Point(107, 14);
+			this.DisplayStatsScanRateValLabel.Name = "DisplayStatsScanRateValLabel";
+			this.DisplayStatsScanRateValLabel.Padding = new System.Windows.Forms.Padding(2, 0, 2, 0);
+			this.DisplayStatsScanRateValLabel.Size = new System.Drawing.Size(147, 13);
+			this.DisplayStatsScanRateValLabel.TabIndex = 37;
+			this.DisplayStatsScanRateValLabel.Text = "0 frames/sec";
+			this.DisplayStatsScanRateValLabel.Visible = false;
 			// 
-			// DislayStatsZoomValLabel
+			// DisplayStatsZoomValLabel
 			// 
-			this.DislayStatsZoomValLabel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
-			this.DislayStatsZoomValLabel.CausesValidation = false;
-			this.DislayStatsZoomValLabel.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
-			this.DislayStatsZoomValLabel.Font = new System.Drawing.Font("Segoe UI Light", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-			this.DislayStatsZoomValLabel.ForeColor = System.Drawing.SystemColors.HotTrack;
-			this.DislayStatsZoomValLabel.Location = new System.Drawing.Point(107, 1);
-			this.DislayStatsZoomValLabel.Name = "DislayStatsZoomValLabel";
-			this.DislayStatsZoomValLabel.Padding = new System.Windows.Forms.Padding(2, 0, 2, 0);
-			this.DislayStatsZoomValLabel.Size = new System.Drawing.Size(54, 13);
-			this.DislayStatsZoomValLabel.TabIndex = 36;
-			this.DislayStatsZoomValLabel.Text = "100%";
-			this.DislayStatsZoomValLabel.Visible = false;
+			this.DisplayStatsZoomValLabel.Anchor = ((System.Windows.Forms.AnchorStyles)((System.Windows.Forms.AnchorStyles.Top | System.Windows.Forms.AnchorStyles.Right)));
+			this.DisplayStatsZoomValLabel.CausesValidation = false;
+			this.DisplayStatsZoomValLabel.FlatStyle = System.Windows.Forms.FlatStyle.Flat;
+			this.DisplayStatsZoomValLabel.Font = new System.Drawing.Font("Segoe UI Light", 8.25F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+			this.DisplayStatsZoomValLabel.ForeColor = System.Drawing.SystemColors.HotTrack;
+			this.DisplayStatsZoomValLabel.Location = new System.Drawing.Point(107, 1);
+			this.DisplayStatsZoomValLabel.Name = "DisplayStatsZoomValLabel";
+			this.DisplayStatsZoomValLabel.Padding = new System.Windows.Forms.Padding(2, 0, 2, 0);
+			this.DisplayStatsZoomValLabel.Size = new System.Drawing.Size(54, 13);
+			this.DisplayStatsZoomValLabel.TabIndex = 36;
+			this.DisplayStatsZoomValLabel.Text = "100%";
+			this.DisplayStatsZoomValLabel.Visible = false;
 			// 
 			// DisplayStatsCaptionsLabel
 			// 
