@@ -9,7 +9,7 @@ namespace QRClipboard.Views
         private System.Windows.Forms.PictureBox QRCodePictureBox;
         private System.Windows.Forms.Label ClipboardTextLabel;
         private System.Windows.Forms.Timer FadeTimer;
-        private System.Windows.Forms.Label label6;
+        private System.Windows.Forms.Label TitleLabel;
         private System.Windows.Forms.Panel ImageViewportPanel;
         private System.Windows.Forms.ContextMenuStrip RightClickMenuStrip;
         private System.Windows.Forms.ToolStripMenuItem CopyImageMenuItem;
@@ -24,7 +24,7 @@ namespace QRClipboard.Views
             this.QRCodePictureBox = new System.Windows.Forms.PictureBox();
             this.ClipboardTextLabel = new System.Windows.Forms.Label();
             this.FadeTimer = new System.Windows.Forms.Timer(this.components);
-            this.label6 = new System.Windows.Forms.Label();
+            this.TitleLabel = new System.Windows.Forms.Label();
             this.ImageViewportPanel = new System.Windows.Forms.Panel();
             this.RightClickMenuStrip = new System.Windows.Forms.ContextMenuStrip(this.components);
             this.CopyImageMenuItem = new System.Windows.Forms.ToolStripMenuItem();
@@ -45,7 +45,7 @@ namespace QRClipboard.Views
             this.BottomLabel.TabIndex = 3;
             this.BottomLabel.Text = "right-click the qr code image to copy it to the clipboard, or click anywhere else to close";
             this.BottomLabel.TextAlign = System.Drawing.ContentAlignment.MiddleCenter;
-            this.BottomLabel.MouseUp += new System.Windows.Forms.MouseEventHandler(this.label3_MouseUp);
+            this.BottomLabel.MouseUp += new System.Windows.Forms.MouseEventHandler(this.BottomLabel_MouseUp);
             // 
             // ClipboardTextTextbox
             // 
@@ -91,16 +91,16 @@ namespace QRClipboard.Views
             this.ClipboardTextLabel.Text = "sdf";
             this.ClipboardTextLabel.MouseUp += new System.Windows.Forms.MouseEventHandler(this.ClipboardTextLabel_MouseUp);
             // 
-            // label6
+            // TitleLabel
             // 
-            this.label6.AutoSize = true;
-            this.label6.Font = new System.Drawing.Font("Segoe UI Light", 16F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
-            this.label6.ForeColor = System.Drawing.SystemColors.ControlText;
-            this.label6.Location = new System.Drawing.Point(23, 28);
-            this.label6.Name = "label6";
-            this.label6.Size = new System.Drawing.Size(193, 30);
-            this.label6.TabIndex = 11;
-            this.label6.Text = "Clipboard QR Code";
+            this.TitleLabel.AutoSize = true;
+            this.TitleLabel.Font = new System.Drawing.Font("Segoe UI Light", 16F, System.Drawing.FontStyle.Regular, System.Drawing.GraphicsUnit.Point, ((byte)(0)));
+            this.TitleLabel.ForeColor = System.Drawing.SystemColors.ControlText;
+            this.TitleLabel.Location = new System.Drawing.Point(23, 28);
+            this.TitleLabel.Name = "TitleLabel";
+            this.TitleLabel.Size = new System.Drawing.Size(193, 30);
+            this.TitleLabel.TabIndex = 11;
+            this.TitleLabel.Text = "Clipboard QR Code";
             // 
             // ImageViewportPanel
             // 
@@ -140,7 +140,7 @@ namespace QRClipboard.Views
             this.BackColor = System.Drawing.Color.White;
             this.ClientSize = new System.Drawing.Size(494, 266);
             this.Controls.Add(this.BottomLabel);
-            this.Controls.Add(this.label6);
+            this.Controls.Add(this.TitleLabel);
             this.Controls.Add(this.ClipboardTextLabel);
             this.Controls.Add(this.ClipboardTextTextbox);
             this.Controls.Add(this.ImageViewportPanel);

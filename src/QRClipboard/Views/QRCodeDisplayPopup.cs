@@ -423,7 +423,7 @@ namespace QRClipboard.Views
             HidePopup();
         }
 
-        private void label3_MouseUp(object sender, MouseEventArgs e)
+        private void BottomLabel_MouseUp(object sender, MouseEventArgs e)
         {
             if (!IsConfirmingCloseRequest)
             {

@@ -250,12 +250,12 @@ namespace QRClipboard.Views
 			StopCamera();
 		}
 
-		private void button1_Click(object sender, EventArgs e)
+		private void StartCameraButton_Click(object sender, EventArgs e)
 		{
 			StartCamera();
 		}
 
-        private void button2_Click(object sender, EventArgs e)
+        private void StopCameraButton_Click(object sender, EventArgs e)
         {
             StopCamera();
         }
@@ -1376,8 +1376,8 @@ namespace QRClipboard.Views
 		private System.Windows.Forms.Panel OldStuffPanel;
 		private System.Windows.Forms.Button StopReadingCodeButton;
 		private System.Windows.Forms.Button StartReadingCodeButton;
-		private System.Windows.Forms.Button button2;
-		private System.Windows.Forms.Button button1;
+		private System.Windows.Forms.Button StopCameraButton;
+		private System.Windows.Forms.Button StartCameraButton;
 		private System.Windows.Forms.PictureBox WebcamRecapturePictureBox;
 		private System.Windows.Forms.Button TakeSnapshotButton;
 		private System.Windows.Forms.Button StopMonitoringCameraOutputButton;
@@ -1430,8 +1430,8 @@ namespace QRClipboard.Views
 			this.OldStuffPanel = new System.Windows.Forms.Panel();
 			this.StopReadingCodeButton = new System.Windows.Forms.Button();
 			this.StartReadingCodeButton = new System.Windows.Forms.Button();
-			this.button2 = new System.Windows.Forms.Button();
-			this.button1 = new System.Windows.Forms.Button();
+			this.StopCameraButton = new System.Windows.Forms.Button();
+			this.StartCameraButton = new System.Windows.Forms.Button();
 			this.WebcamRecapturePictureBox = new System.Windows.Forms.PictureBox();
 			this.TakeSnapshotButton = new System.Windows.Forms.Button();
 			this.StopMonitoringCameraOutputButton = new System.Windows.Forms.Button();
@@ -1630,8 +1630,8 @@ namespace QRClipboard.Views
 			this.OldStuffPanel.BackColor = System.Drawing.Color.Yellow;
 			this.OldStuffPanel.Controls.Add(this.StopReadingCodeButton);
 			this.OldStuffPanel.Controls.Add(this.StartReadingCodeButton);
-			this.OldStuffPanel.Controls.Add(this.button2);
-			this.OldStuffPanel.Controls.Add(this.button1);
+			this.OldStuffPanel.Controls.Add(this.StopCameraButton);
+			this.OldStuffPanel.Controls.Add(this.StartCameraButton);
 			this.OldStuffPanel.Controls.Add(this.WebcamRecapturePictureBox);
 			this.OldStuffPanel.Controls.Add(this.TakeSnapshotButton);
 			this.OldStuffPanel.Controls.Add(this.StopMonitoringCameraOutputButton);
@@ -1661,23 +1661,23 @@ namespace QRClipboard.Views
 			this.StartReadingCodeButton.Text = "Start Code Check";
 			this.StartReadingCodeButton.UseVisualStyleBackColor = true;
 			// 
-			// button2
+			// StopCameraButton
 			// 
-			this.button2.Location = new System.Drawing.Point(103, 64);
-			this.button2.Name = "button2";
-			this.button2.Size = new System.Drawing.Size(106, 23);
-			this.button2.TabIndex = 19;
-			this.button2.Text = "Stop Camera";
-			this.button2.UseVisualStyleBackColor = true;
+			this.StopCameraButton.Location = new System.Drawing.Point(103, 64);
+			this.StopCameraButton.Name = "StopCameraButton";
+			this.StopCameraButton.Size = new System.Drawing.Size(106, 23);
+			this.StopCameraButton.TabIndex = 19;
+			this.StopCameraButton.Text = "Stop Camera";
+			this.StopCameraButton.UseVisualStyleBackColor = true;
 			// 
-			// button1
+			// StartCameraButton
 			// 
-			this.button1.Location = new System.Drawing.Point(103, 32);
-			this.button1.Name = "button1";
-			this.button1.Size = new System.Drawing.Size(106, 23);
-			this.button1.TabIndex = 18;
-			this.button1.Text = "Start Camera";
-			this.button1.UseVisualStyleBackColor = true;
+			this.StartCameraButton.Location = new System.Drawing.Point(103, 32);
+			this.StartCameraButton.Name = "StartCameraButton";
+			this.StartCameraButton.Size = new System.Drawing.Size(106, 23);
+			this.StartCameraButton.TabIndex = 18;
+			this.StartCameraButton.Text = "Start Camera";
+			this.StartCameraButton.UseVisualStyleBackColor = true;
 			// 
 			// WebcamRecapturePictureBox
 			// 
