@@ -277,7 +277,7 @@ namespace QRClipboard.Domain
 		protected bool IlluminationRescaled = false;
 
 		private ResizeBilinear IlluminationResizeFilter;
-		private bool VarVarianceIsEven;
+		private bool RangeStepIsEven;
 		private bool VariantTrackerIsEven;
 		
 
@@ -323,7 +323,7 @@ namespace QRClipboard.Domain
 
 				// Uses the parity of the scaled step as a near-arbitrary bit to pick whether each
 				// bound moves in or out.
-				VarVarianceIsEven = Convert.ToInt32( range * 3333 ) % 2 == 0;
+				RangeStepIsEven = Convert.ToInt32( range * 3333 ) % 2 == 0;
 
 				float min = 0;
 				float max = 0;
@@ -347,12 +347,12 @@ namespace QRClipboard.Domain
 				else if( this.IlluminationVariant == 1 )
 				{
 					min = VariantTrackerIsEven ? Y.Min + range : Y.Min;
-					if( !VarVarianceIsEven && VariantTrackerIsEven )
+					if( !RangeStepIsEven && VariantTrackerIsEven )
 					{
 						min = Y.Min - ( range );
 					}
-					max = VarVarianceIsEven ? Y.Max + range : Y.Max;
-					if( VarVarianceIsEven && VariantTrackerIsEven )
+					max = RangeStepIsEven ? Y.Max + range : Y.Max;
+					if( RangeStepIsEven && VariantTrackerIsEven )
 					{
 						max = Y.Max - ( range );
 					}
@@ -366,13 +366,13 @@ namespace QRClipboard.Domain
 				}
 				else if( this.IlluminationVariant == -1 )
 				{
-					min = VarVarianceIsEven ? Y.Min - range : Y.Min;
-					if( VarVarianceIsEven && VariantTrackerIsEven )
+					min = RangeStepIsEven ? Y.Min - range : Y.Min;
+					if( RangeStepIsEven && VariantTrackerIsEven )
 					{
 						min = Y.Min + ( range );
 					}
 					max = VariantTrackerIsEven ? Y.Max + range : Y.Max;
-					if( !VarVarianceIsEven && VariantTrackerIsEven )
+					if( !RangeStepIsEven && VariantTrackerIsEven )
 					{
 						max = Y.Max - ( range );
 					}

@@ -27,7 +27,7 @@ namespace QRClipboard.Domain
       private Bitmap Impl(string text)
     {
         // do the work with zxing
-        var rqrCodeWriter = new QRCodeWriter();
+        var qrCodeWriter = new QRCodeWriter();
         ByteMatrix byteMatrix;
         var qrSize = ImageSize;
         // An unset ImageSize is 0, so a generator with no size configured always draws 48 by 48
@@ -37,7 +37,7 @@ namespace QRClipboard.Domain
             // qr codes smaller than this are not readable (at least for ZXing)
             qrSize = 48;
         }
-        byteMatrix = rqrCodeWriter.encode(text, BarcodeFormat.QR_CODE, qrSize, qrSize, null);
+        byteMatrix = qrCodeWriter.encode(text, BarcodeFormat.QR_CODE, qrSize, qrSize, null);
         // The bitmap takes the matrix's size: the clamped size, for example 48 by 48 when
         // ImageSize is 20, or larger when the text needs more modules than that holds.
         var resultBitmap = new Bitmap(byteMatrix.Width, byteMatrix.Height);
@@ -59,7 +59,7 @@ namespace QRClipboard.Domain
 
           }
         }
-        rqrCodeWriter = null;
+        qrCodeWriter = null;
         byteMatrix = null;
         return resultBitmap;
     }

@@ -294,11 +294,11 @@ namespace QRClipboard.Domain
 
    
 
-            var aboutHelp = this.notifyIcon.ContextMenuStrip.Items.Add("How to use QRCopy");
-            aboutHelp.Click += helpItem_Click;
+            var helpItem = this.notifyIcon.ContextMenuStrip.Items.Add("How to use QRCopy");
+            helpItem.Click += helpItem_Click;
 
-            var aboutConfig = this.notifyIcon.ContextMenuStrip.Items.Add("QRCopy Control Panel");
-            aboutConfig.Click += settingsItem_Click;
+            var settingsItem = this.notifyIcon.ContextMenuStrip.Items.Add("QRCopy Control Panel");
+            settingsItem.Click += settingsItem_Click;
 
             this.notifyIcon.ContextMenuStrip.Items.Add(new ToolStripSeparator());
 

@@ -112,16 +112,16 @@ namespace QRClipboard.Views
             };
 
             // Win+V toggles the popup; the hotkey object is disposed with the form.
-            hk = new HotKey(this);
+            PopupHotkey = new HotKey(this);
 
-            hk.HotKeyPressed += delegate (object sender, KeyEventArgs e)
+            PopupHotkey.HotKeyPressed += delegate (object sender, KeyEventArgs e)
             {
                 HandleGlobalShortcutKeyPress();
             };
 
-            hk.OwnerForm = this;
-            hk.KeyModifier = HotKey.KeyModifiers.Windows;
-            hk.Key = System.Windows.Forms.Keys.V;
+            PopupHotkey.OwnerForm = this;
+            PopupHotkey.KeyModifier = HotKey.KeyModifiers.Windows;
+            PopupHotkey.Key = System.Windows.Forms.Keys.V;
         }
 
         public bool IsActive { get; set; }
@@ -529,7 +529,7 @@ namespace QRClipboard.Views
             RefreshQRCodeImageSize();
         }
 
-        HotKey hk;
+        HotKey PopupHotkey;
 
         /// <summary>
         /// Makes the picture box a square sized by the shorter side of the viewport and pins it to
@@ -580,9 +580,9 @@ namespace QRClipboard.Views
                     components.Dispose();
                 }
 
-                if (hk != null)
+                if (PopupHotkey != null)
                 {
-                    hk.Dispose();
+                    PopupHotkey.Dispose();
                 }
             }
 

@@ -83,7 +83,7 @@ namespace QRClipboard.Views
 			// Must come after PlaybackScaleFactor is set, because the agent's constructor reads it
 			// to scale and centre the player. It also needs videoSourcePlayer and the panel
 			// created by InitializeComponent.
-			capagent = new FormCaptureAgent(this, this.videoSourcePlayer, this.CaptureViewportPanel.Size);
+			captureAgent = new FormCaptureAgent(this, this.videoSourcePlayer, this.CaptureViewportPanel.Size);
 			this.PlaybackScaleFactorDescaleFilter = null;
 			this.PlaybackScaleFactorDescaleFilterRequired = false;
 
@@ -119,8 +119,8 @@ namespace QRClipboard.Views
 
 						// The agent keeps running and takes the new viewport size, so its frames
 						// and handlers stay as they are and the player is not scaled again.
-						capagent.Viewport = this.CaptureViewportPanel.Size;
-						this.PlaybackScaleFactorDescaleFilter = capagent.GetPlaybackScaleUndoFilter();
+						captureAgent.Viewport = this.CaptureViewportPanel.Size;
+						this.PlaybackScaleFactorDescaleFilter = captureAgent.GetPlaybackScaleUndoFilter();
 					}
 
 				});
@@ -159,7 +159,7 @@ namespace QRClipboard.Views
 			// ensure app stops as it should, but doesn't shut down the app when this form disposes of itself
 			this.isDecodingActive = false;
 			this.IsActive = false;
-			this.capagent.StopCapture();
+			this.captureAgent.StopCapture();
 			if (this.BlankScreen != null && !this.BlankScreen.IsDisposed)
 			{
 				this.BlankScreen.Dispose();
@@ -185,9 +185,9 @@ namespace QRClipboard.Views
 		{
 			if (this.BlankScreen == null || !this.BlankScreen.Visible) { return; }
 
-			System.Windows.Forms.Timer tm = new System.Windows.Forms.Timer(this.FormDisposeTimer.Container);
-			QRClipboard.Domain.FormFader ff = new FormFader(this.BlankScreen, tm, 160, 1, 0.01f, true);
-			ff.StartFade();
+			System.Windows.Forms.Timer fadeTimer = new System.Windows.Forms.Timer(this.FormDisposeTimer.Container);
+			QRClipboard.Domain.FormFader fader = new FormFader(this.BlankScreen, fadeTimer, 160, 1, 0.01f, true);
+			fader.StartFade();
 		}
 		protected void ShowBlankScreen()
 		{
@@ -196,11 +196,11 @@ namespace QRClipboard.Views
 
 			this.BlankScreen = new BlankScreen();
 
-			System.Windows.Forms.Timer tm = new System.Windows.Forms.Timer(this.FormDisposeTimer.Container);
-			QRClipboard.Domain.FormFader ff = new FormFader(this.BlankScreen, tm, 160, 0.01f, 1.0, false);
+			System.Windows.Forms.Timer fadeTimer = new System.Windows.Forms.Timer(this.FormDisposeTimer.Container);
+			QRClipboard.Domain.FormFader fader = new FormFader(this.BlankScreen, fadeTimer, 160, 0.01f, 1.0, false);
 			// The backdrop starts almost transparent, and the fader raises it toward full opacity.
 			this.BlankScreen.Opacity = 0.001f;
-			ff.StartFade();
+			fader.StartFade();
 
 			// Keeps the scanner above the newly shown backdrop.
 			this.BringToFront();
@@ -384,15 +384,15 @@ namespace QRClipboard.Views
 			// when the zoom lies outside 0.99 to 1.01.
 			if (this.isFormResized)
 			{
-				this.capagent.Viewport = this.CaptureViewportPanel.Size;
-				this.PlaybackScaleFactorDescaleFilter = this.capagent.GetPlaybackScaleUndoFilter();
+				this.captureAgent.Viewport = this.CaptureViewportPanel.Size;
+				this.PlaybackScaleFactorDescaleFilter = this.captureAgent.GetPlaybackScaleUndoFilter();
 				this.PlaybackScaleFactorDescaleFilterRequired = Configuration.CaptureDevicePlaybackZoom < 0.99f || Configuration.CaptureDevicePlaybackZoom > 1.01f;
 			    this.isFormResized = false;
 			}
 
 
 			// start up the camera
-			capagent.StartCapture();
+			captureAgent.StartCapture();
 
 			Spy.LogEvent(this, String.Format("Selected camera: index: {0}, name:  {1}, version: {2}", 0, 0, 0));
 			Rectangle r = new Rectangle(this.CaptureViewportPanel.PointToScreen(new Point(0, 0)), this.CaptureViewportPanel.Size);
@@ -432,7 +432,7 @@ namespace QRClipboard.Views
 			    // worker to finish.
 			    Thread.Sleep(0); // allow for other things to occur
 			    Spy.LogEvent(this, "Stopping camera...");
-			    capagent.StopCapture();
+			    captureAgent.StopCapture();
 			    RunItAllButton.Visible = true;
 			    StopItAllButton.Visible = false;
 			    this.MessagesTextBox.Text += "Stopping camera...";
@@ -508,7 +508,7 @@ namespace QRClipboard.Views
 
 					// Example: camera at 20 fps and decoding at 7.53 scans/s gives "20 > 7.5
 					// frames/sec".
-					double camframerate = capagent.FramesPerSecond;
+					double camframerate = captureAgent.FramesPerSecond;
 					string msg = camframerate.ToString("0") + " > " + this.FrameRate.ToString("0.0") + " frames/sec";
 					this.DisplayStatsScanRateValLabel.Text = msg;
 				    Spy.LogEvent(this, "DECODE SCAN FPS: " + msg);
@@ -581,7 +581,7 @@ namespace QRClipboard.Views
 
 			// calculate the capture area (relied upon by both the camera view and the decode scanner)
 			Point m = this.PointToScreen(WebcamPreviewPictureBox.Location);
-			Point n = this.capagent.PointToScreen(new Point(0, 0));
+			Point n = this.captureAgent.PointToScreen(new Point(0, 0));
 			this.CodeAugmentationOffsetPoint = new Point(m.X - n.X, m.Y - n.Y);
 
 			Spy.LogEvent(this, "Starting image monitoring...");
@@ -595,11 +595,11 @@ namespace QRClipboard.Views
             DisplayStatsPanel.Visible = true;
 
 			// create background worker and set it to do the monitoring (this will continue while our UI has control to do whatever)
-			BackgroundWorker m_oWorker = new BackgroundWorker();
-			m_oWorker.DoWork += new DoWorkEventHandler(DoOngoingImageMonitoring);
-			m_oWorker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(DoStopping);
+			BackgroundWorker worker = new BackgroundWorker();
+			worker.DoWork += new DoWorkEventHandler(DoOngoingImageMonitoring);
+			worker.RunWorkerCompleted += new RunWorkerCompletedEventHandler(DoStopping);
 			// start the background worker doing its thing
-			m_oWorker.RunWorkerAsync();
+			worker.RunWorkerAsync();
 
 			Spy.LogEvent(this, "Scan image monitoring is actively scanning for QR codes...");
 		}
@@ -651,7 +651,7 @@ namespace QRClipboard.Views
 					Size sourceVideoCaptureSize;
 					// Returns null until the first camera frame arrives. In that case the loop
 					// just spins and checks the flags again.
-					Bitmap rawImage = capagent.GetRawFrame(out vfeedLocationRelativeToViewport, out sourceVideoCaptureSize);
+					Bitmap rawImage = captureAgent.GetRawFrame(out vfeedLocationRelativeToViewport, out sourceVideoCaptureSize);
 					if (!isImageMonitoringActive)
 					{
 						// stop OK - we're stopping asynchronously
@@ -833,7 +833,7 @@ namespace QRClipboard.Views
 
 					System.Drawing.Point vfeedLocationRelativeToViewport;
 					Size sourceVideoCaptureSize;
-					Bitmap rawImage = capagent.GetRawFrame(out vfeedLocationRelativeToViewport, out sourceVideoCaptureSize);
+					Bitmap rawImage = captureAgent.GetRawFrame(out vfeedLocationRelativeToViewport, out sourceVideoCaptureSize);
 					if (!isImageMonitoringActive)
 					{
 						break;
@@ -989,7 +989,7 @@ namespace QRClipboard.Views
 			if (Spy.IsActive)
 			{
 				Image tmp = new Bitmap(sourceImage, sourceImage.Size);
-				Spy.SubmitImage(tmp, "Code Scanner View @ " + sourceImage.Size.Width.ToString() + "w x " + sourceImage.Size.Height.ToString() + "h x " + capagent.FramesPerSecond.ToString() + "fps"); // give the spy a pic of what we're looking at too
+				Spy.SubmitImage(tmp, "Code Scanner View @ " + sourceImage.Size.Width.ToString() + "w x " + sourceImage.Size.Height.ToString() + "h x " + captureAgent.FramesPerSecond.ToString() + "fps"); // give the spy a pic of what we're looking at too
 			}
 			System.Windows.Forms.Application.DoEvents(); // flush the messages queue
 
@@ -1308,7 +1308,7 @@ namespace QRClipboard.Views
 		public bool ScanDoubleExposure;
 		public bool ScanDoubleSize;
 
-		private QRCodeScanPopup.FormCaptureAgent capagent = null;
+		private QRCodeScanPopup.FormCaptureAgent captureAgent = null;
 
         private BlankScreen BlankScreen = null;
 
