@@ -68,9 +68,6 @@ namespace QRClipboard.Domain
 		public Bitmap Process( Bitmap img )
 		{ // public members
 			Bitmap result = img;
-			long ticks = DateTime.Now.Ticks;
-			bool varianceIsEven = ticks % 2 == 0;
-			bool lastVarianceIsEven = DateTime.Now.Ticks/3 % 2 == 0;
 
 			// Flips the crop on or off only on the frame right after a refresh that moved
 			// IlluminationVariant to -1, so crop and no-crop frames alternate between rescale
@@ -457,8 +454,8 @@ namespace QRClipboard.Domain
 			// Factors within 1% of 1 skip the resize; 1.8 on 640x480 gives 1152x864.
 			if( factor < 0.99M || factor > 1.01M )
 			{
-				int output_height = Convert.ToInt32( (decimal)factor * Convert.ToDecimal(result.Height) );
-				int output_width = Convert.ToInt32( (decimal)factor * Convert.ToDecimal(result.Width) );
+				int output_height = Convert.ToInt32( factor * Convert.ToDecimal(result.Height) );
+				int output_width = Convert.ToInt32( factor * Convert.ToDecimal(result.Width) );
 				ResizeBicubic bicFilter = new ResizeBicubic( output_width, output_height );
 
 				if( ( result.PixelFormat != PixelFormat.Format24bppRgb ) && ( result.PixelFormat != PixelFormat.Format8bppIndexed ) )

@@ -12,11 +12,7 @@ namespace QRClipboard.Domain
   {
     public Bitmap GenerateQRCode(string text)
     {
-        Bitmap resultBitmap = Impl(text);
-        using (var output = new MemoryStream())
-        {
-        }
-        return resultBitmap;
+        return Impl(text);
     }
 
       public int ImageSize
@@ -41,13 +37,10 @@ namespace QRClipboard.Domain
         // The bitmap takes the matrix's size: the clamped size, for example 48 by 48 when
         // ImageSize is 20, or larger when the text needs more modules than that holds.
         var resultBitmap = new Bitmap(byteMatrix.Width, byteMatrix.Height);
-        var whiteColor = Color.FromArgb(0, 0, 0);
         for (var y = 0; y < byteMatrix.Height; y++)
         {
           for (var x = 0; x < byteMatrix.Width; x++)
           {
-            whiteColor = resultBitmap.GetPixel(x, y);
-
             // Only cells equal to -1 are painted white; every other value becomes black.
             if (byteMatrix.get_Renamed(x, y) == -1)
             {

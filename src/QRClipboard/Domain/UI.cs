@@ -41,9 +41,8 @@ namespace QRClipboard.Domain
             // Format "s:x,y,w,h", where s is 0 on the primary screen and 1 otherwise, for example
             // "0:100,50,640,480".
             Screen currentScreen = Screen.FromControl(form);
-            Rectangle bounds = form.DesktopBounds;
-            // Location and Size are what get stored; the DesktopBounds value above is replaced.
-            bounds = new Rectangle(form.Location, form.Size);
+            // Location and Size are what get stored.
+            Rectangle bounds = new Rectangle(form.Location, form.Size);
 
             return string.Format("{0}:{1},{2},{3},{4}",
                 currentScreen.Primary ? "0" : "1",

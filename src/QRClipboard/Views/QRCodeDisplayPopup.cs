@@ -331,7 +331,7 @@ namespace QRClipboard.Views
                 {
                     char c = text[i];
 
-                    int ascii = (int)c;
+                    int ascii = c;
 
                     if (ascii == 13 || ascii == 10 || ascii > 31)
                     {

@@ -696,7 +696,7 @@ namespace QRClipboard.Views
 							}
 							Spy.LogStat("Illumination", illumination, this);
 							Spy.LogStat("Exposure", codeImage.ScanDoubleExposure ? "double-exposed" : "normal", this);
-							Spy.LogStat("Illumination Variance", (long)ImageProcessPipeline.VariantTracker, this);
+							Spy.LogStat("Illumination Variance", ImageProcessPipeline.VariantTracker, this);
 
 							scanCount++;
 							// Ticks below 1000 mean the timer is not seeded yet. The first scan
