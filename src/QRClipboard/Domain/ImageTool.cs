@@ -440,7 +440,7 @@ namespace QRClipboard.Domain
 
             // Channel index 0 selects Y (luma) in AForge's YCbCr order. The result is a new 8bpp
             // greyscale image.
-            AForge.Imaging.Filters.YCbCrExtractChannel filter = new AForge.Imaging.Filters.YCbCrExtractChannel((short)0);
+            AForge.Imaging.Filters.YCbCrExtractChannel filter = new AForge.Imaging.Filters.YCbCrExtractChannel(YCbCr.YIndex);
 
             image = filter.Apply(image);
 
