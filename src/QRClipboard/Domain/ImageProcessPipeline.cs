@@ -309,10 +309,6 @@ namespace QRClipboard.Domain
 				{
 					range = Y.Max / comparisonConvergence;
 				}
-				else if( VariantTracker == 2 )
-				{
-					range = Y.Max / comparisonConvergence;
-				}
 				else
 				{
 					range = ( Y.Max - Y.Min ) / comparisonConvergence;
