@@ -261,7 +261,7 @@ namespace QRClipboard.Views
         }
 
 
-		#region initialising and managing the form and ensuring its visibiltiy and location
+		#region initialising and managing the form and ensuring its visibility and location
 		private void SetInitialLocation()
 		{
 			string storedWindowBounds = Configuration.CodeScanWindowState;
@@ -1292,7 +1292,7 @@ namespace QRClipboard.Views
 			Configuration.ShowBlankBackgroundDuringScanning = ShowBlankScreenCheckbox.Checked;
 		}
 
-        #region property defintiions
+        #region property definitions
 
         #region properties
 		private BrightnessCorrection BrightnessFilter;

@@ -10,7 +10,7 @@ namespace QRClipboard.Domain.Imaging
 {
     #region Image processing
 
-    #region ImageProcessor
+    #region ImagePreprocessor
 
     /// <summary>
     /// Holds parameter and stats objects and runs a preprocessing pass. Each call to Preprocess
@@ -123,7 +123,7 @@ namespace QRClipboard.Domain.Imaging
     }
 
     #endregion
-    #region ImageProcessParameters
+    #region Parameter types
 
     /// <summary>
     /// Base class for integer parameters.  This class keeps track of
@@ -422,7 +422,7 @@ namespace QRClipboard.Domain.Imaging
     }
 
     #endregion
-    #region ImageProcessor
+    #region MultiplexingImageProcessor
 
     /// <summary>
     /// Class to manage the current configuration of processing pipelines so that many configurations
