@@ -1,5 +1,4 @@
 using System.Drawing;
-using System.IO;
 using System.Windows;
 using com.google.zxing;
 using com.google.zxing.common;
